@@ -1,0 +1,15 @@
+using System;
+
+namespace TcHmiExtensionContainer.Interop
+{
+    /// <summary>
+    /// The values can be combined, so Send | Receive validates both directions.
+    /// </summary>
+    [Flags]
+    internal enum JsonSchemaValidationModes
+    {
+        None = 0,
+        Send = 1 << 0,
+        Receive = 1 << 1,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Microsoft.CodeAnalysis
+{
+    /// <summary>
+    /// Marks compiler-support types that are defined inside this assembly.
+    /// </summary>
+    internal sealed class EmbeddedAttribute : global::System.Attribute
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace TcHmiSrv.Core.Duplication
+{
+    /// <summary>
+    /// The copy must not share mutable state with the source.
+    /// </summary>
+    public interface IDeepCopyable<T>
+    {
+        T DeepCopy();
+    }
+}

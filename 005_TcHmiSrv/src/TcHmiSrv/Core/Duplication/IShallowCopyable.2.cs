@@ -1,0 +1,8 @@
+namespace TcHmiSrv.Core.Duplication
+{
+    public interface IShallowCopyable<out T>
+    {
+        // MARK: Methods
+        T ShallowCopy();
+    }
+}

@@ -1,0 +1,9 @@
+namespace TcHmiSrv.Core.Extensions
+{
+    /// <summary>
+    /// Holds documentation for the namespace and has no members.
+    /// </summary>
+    internal class NamespaceDoc
+    {
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+
+namespace TcHmiSrv.Core.Listeners.SubscriptionListenerEventArgs
+{
+    /// <summary>
+    /// Event arguments for the OnSubscribe Event.
+    /// </summary>
+    [SuppressMessage("Naming", "CA1724:Type names should not match namespaces", Justification = "This is necessary for wlanguages that use the namespace as the Type identifier.")]
+    public class OnSubscribeEventArgs : EventArgs
+    {
+        #region Properties
+        /// <summary>
+        /// Gets the context instance of this event.
+        /// </summary>
+        public Context Context { get; }
+        #endregion
+
+        #region Constructors
+        /// <summary>
+        /// Initializes a new instance of the <see cref="OnSubscribeEventArgs"/> class.
+        /// </summary>
+        /// <param name="context">Context Object.</param>
+        public OnSubscribeEventArgs(Context context)
+        {
+            // The context is stored as given; no null check is made here.
+            Context = context;
+        }
+        #endregion
+    }
+}

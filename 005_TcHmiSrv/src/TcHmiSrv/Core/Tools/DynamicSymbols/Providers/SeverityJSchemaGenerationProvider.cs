@@ -1,0 +1,17 @@
+using System.Diagnostics.CodeAnalysis;
+using TcHmiSrv.Core.Tools.DynamicSymbols.Providers.Common;
+
+namespace TcHmiSrv.Core.Tools.DynamicSymbols.Providers
+{
+    /// <summary>
+    /// Refers to the server's "severity" definition instead of building the schema from reflection.
+    /// </summary>
+    [SuppressMessage(
+        "Microsoft.Design",
+        "CA1034:NestedTypesShouldNotBeVisible",
+        Justification = "Type by design accessible.")]
+    internal sealed class SeverityJSchemaGenerationProvider : ServerJSchemaGenerationProvider<Severity, SeverityJSchemaGenerationProvider>
+    {
+        protected override string Definition => "severity";
+    }
+}

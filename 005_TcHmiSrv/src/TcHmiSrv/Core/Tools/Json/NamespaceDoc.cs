@@ -1,0 +1,9 @@
+namespace TcHmiSrv.Core.Tools.Json
+{
+    /// <summary>
+    /// Empty type that exists only to carry namespace documentation.
+    /// </summary>
+    internal class NamespaceDoc
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace TcHmiSrv.Core.Tools.Management
+{
+    public interface IErrorProvider
+    {
+        // MARK: Methods
+        string ErrorString(UInt32 errorCode);
+    }
+}

@@ -1,0 +1,15 @@
+namespace TcHmiSrv.Core.Tools.Resolving
+{
+    /// <summary>
+    /// Helper Class for Autodoc.
+    /// </summary>
+    internal class NamespaceGroupDoc
+    {
+        /// <summary>
+        /// Empty Conbstructor for Class NamespaceDoc.
+        /// </summary>
+        public NamespaceGroupDoc()
+        {
+        }
+    }
+}

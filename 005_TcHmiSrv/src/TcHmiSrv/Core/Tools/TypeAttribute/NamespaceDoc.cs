@@ -1,0 +1,15 @@
+namespace TcHmiSrv.Core.Tools.TypeAttribute
+{
+    /// <summary>
+    /// Helper Class for Autodoc.
+    /// </summary>
+    internal class NamespaceDoc
+    {
+        /// <summary>
+        /// Empty Conbstructor for Class NamespaceDoc.
+        /// </summary>
+        public NamespaceDoc()
+        {
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using PluginWebSocket.Events;
+using PluginWebSocket.Servers.Base.Communication;
+using PluginWebSocket.Servers.Base.Communication.Callbacks;
+
+namespace PluginWebSocket.Servers.Base;
+
+/// <summary>
+///   Defines the interface for a WebSocket server that can host max. one client.
+/// </summary>
+public interface ISingleWebSocketServer
+ : IWebSocketServer
+{
+#region Properties
+
+   /// <summary>
+   /// Gets or sets whether this single-client server may be reused. The contract itself places no
+   /// limit on when it may be set.
+   /// </summary>
+   bool IsReusable { get; set; }
+
+#endregion
+}
+
+/// <summary>
+///   Defines the interface for a WebSocket server that can host max. one client.
+/// </summary>
+/// <typeparam name="TWebSocketClient">
+///   The type of client WebSocket.
+/// </typeparam>
+public interface ISingleWebSocketServer<TWebSocketClient>
+ : INWebSocketServer<TWebSocketClient>, ISingleWebSocketServer
+
+{
+#region Properties
+
+   /// <summary>
+   /// Gets the one client the server hosts. At most one client exists at a time.
+   /// </summary>
+   TWebSocketClient Client { get; }
+
+#endregion
+}
