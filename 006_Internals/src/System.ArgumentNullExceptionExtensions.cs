@@ -13,14 +13,18 @@ internal static class ArgumentNullExceptionExtensions
     /// </summary>
     /// <param name="argument">The object to validate.</param>
     /// <param name="paramName">The name of the parameter that is expected to be not <see langword="null" />.</param>
+    /// <returns><paramref name="argument"/>, so that the check can be chained.</returns>
     /// <exception cref="ArgumentNullException"><paramref name="argument" /> is <see langword="null"/>.</exception>
     /// <remarks>
     /// Compatibility shim for .NET 6 (<see href="https://learn.microsoft.com/en-us/dotnet/api/system.argumentnullexception.throwifnull">
     /// System.ArgumentNullException.ThrowIfNull</see>).
     /// </remarks>
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    public static void ThrowIfNull([NotNull] object? argument, [CallerArgumentExpression(nameof(argument))] string? paramName = null)
-        => ArgumentNullException.ThrowIfNull(argument, paramName);
+    public static T ThrowIfNull<T>([NotNull] this T? argument, [CallerArgumentExpression(nameof(argument))] string? paramName = null)
+    {
+        ArgumentNullException.ThrowIfNull(argument, paramName);
+        return argument;
+    }
 
     /// <summary>
     /// Throws an <see cref="ArgumentNullException"/> or <see cref="ArgumentException"/> if <paramref name="argument"/> is null or empty.
@@ -34,8 +38,11 @@ internal static class ArgumentNullExceptionExtensions
     /// System.ArgumentException.ThrowIfNullOrEmpty</see>).
     /// </remarks>
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    public static void ThrowIfNullOrEmpty([NotNull] string? argument, [CallerArgumentExpression(nameof(argument))] string? paramName = null)
-        => ArgumentException.ThrowIfNullOrEmpty(argument, paramName);
+    public static string ThrowIfNullOrEmpty([NotNull] this string? argument, [CallerArgumentExpression(nameof(argument))] string? paramName = null)
+    {
+        ArgumentException.ThrowIfNullOrEmpty(argument, paramName);
+        return argument;
+    }
 
     /// <summary>
     /// Throws an <see cref="ArgumentNullException"/> or <see cref="ArgumentException"/> if <paramref name="argument"/> is null, empty, or consists only of white-space characters.
@@ -49,6 +56,9 @@ internal static class ArgumentNullExceptionExtensions
     /// System.ArgumentException.ThrowIfNullOrWhiteSpace</see>).
     /// </remarks>
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    public static void ThrowIfNullOrWhiteSpace([NotNull] string? argument, [CallerArgumentExpression(nameof(argument))] string? paramName = null)
-        => ArgumentException.ThrowIfNullOrWhiteSpace(argument, paramName);
+    public static string ThrowIfNullOrWhiteSpace([NotNull] this string? argument, [CallerArgumentExpression(nameof(argument))] string? paramName = null)
+    {
+        ArgumentException.ThrowIfNullOrWhiteSpace(argument, paramName);
+        return argument;
+    }
 }

@@ -242,13 +242,13 @@ namespace TcHmiExtensionContainer
         #region Auxiliary Methods
 
         /// <summary>
-        /// Currently returns its input unchanged after rejecting null or empty names.
+        /// Strips an operating system suffix, so "net8.0-windows" can be parsed as a version.
         /// </summary>
         private static string TrimOsComponent(string targetFramework)
         {
             _ = targetFramework.ThrowIfNullOrEmpty();
 
-            var framework = targetFramework;
+            var framework = targetFramework.TrimEnd(WindowsTargetFrameworkSuffix)!;
 
             return framework;
         }
@@ -374,7 +374,7 @@ namespace TcHmiExtensionContainer
             var path = Path.Combine(apiDirectory, $"{apiVersion}");
             if (Directory.Exists(path)) return path;
 
-            var majorVersionExpression = new Regex($"{apiVersion.Major}(\\.[0-9]+){{3}}");
+            var majorVersionExpression = new Regex($"^{apiVersion.Major}(\\.[0-9]+){{3}}$");
             var apiCurrentVersion = FindLatestApiVersion(apiDirectory, apiVersion, majorVersionExpression);
             if (apiCurrentVersion is not null) return Path.Combine(apiDirectory, $"{apiCurrentVersion}");
 

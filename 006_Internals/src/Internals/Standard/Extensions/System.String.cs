@@ -59,5 +59,16 @@ namespace Internals.Standard.Extensions
             // Only one trailing occurrence is removed: "xyy" trimmed by "y" gives "xy".
             return value[..^trimString.Length];
         }
+
+        /// <summary>
+        /// Splits a string into pieces of at most <paramref name="maxLength"/> characters; only the last piece may be shorter.
+        /// </summary>
+        public static string[] Split(this string value, int maxLength)
+        {
+            ArgumentOutOfRangeException.ThrowIfNegativeOrZero(maxLength);
+            var pieces = new string[(value.Length + maxLength - 1) / maxLength];
+            for (var i = 0; i < pieces.Length; i++) pieces[i] = value.Substring(i * maxLength, Math.Min(maxLength, value.Length - i * maxLength));
+            return pieces;
+        }
     }
 }
