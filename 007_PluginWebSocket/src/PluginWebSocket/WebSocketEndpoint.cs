@@ -463,7 +463,7 @@ namespace PluginWebSocket
 
         /// <inheritdoc/>
         public override String ToString()
-            => $"{Scheme}{EndpointSeparatorProtocolIp}{Address}{EndpointSeparatorIpPort}{Port}";
+            => $"{Scheme}{EndpointSeparatorProtocolIp}{(Address.AddressFamily == AddressFamily.InterNetworkV6 ? $"[{Address}]" : Address)}{EndpointSeparatorIpPort}{Port}";
 
         #endregion
     }

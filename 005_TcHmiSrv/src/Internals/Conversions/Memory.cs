@@ -11,7 +11,7 @@ namespace Internals.Conversions
         /// <summary>
         /// Produces 16 bytes: four ints from GetBits in order, each in the machine's byte order.
         /// </summary>
-        public static byte[] GetBytes(decimal value)
+        public static byte[] GetBytes(this decimal value)
         {
             var list = new List<byte>();
 

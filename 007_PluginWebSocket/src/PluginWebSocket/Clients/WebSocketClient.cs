@@ -261,6 +261,24 @@ public partial class WebSocketClient<TWebSocket> : IWebSocketClient<TWebSocket> 
     /// Sends data over the underlying <see cref="WebSocket"/>.
     /// </summary>
     /// <param name="bytes">The bytes to send.</param>
+    /// <param name="lockCancellationToken">The cancellation token to use for locking the underlying <see cref="WebSocket"/>.</param>
+    /// <param name="sendCancellationToken">The cancellation token to use for sending data over the underlying <see cref="WebSocket"/>.</param>
+    public virtual Task SendDataAsync(byte[] bytes, CancellationToken lockCancellationToken, CancellationToken sendCancellationToken) =>
+        SendDataAsync(WebSocket.SendDataAsync, bytes, false, lockCancellationToken, sendCancellationToken);
+
+    /// <summary>
+    /// Sends a message over the underlying <see cref="WebSocket"/>.
+    /// </summary>
+    /// <param name="message">The message to send, encoded as UTF-8 without byte order mark.</param>
+    /// <param name="lockCancellationToken">The cancellation token to use for locking the underlying <see cref="WebSocket"/>.</param>
+    /// <param name="sendCancellationToken">The cancellation token to use for sending data over the underlying <see cref="WebSocket"/>.</param>
+    public virtual Task SendDataAsync(string message, CancellationToken lockCancellationToken, CancellationToken sendCancellationToken) =>
+        SendDataAsync(WebSocket.SendDataAsync, WebSocketExtensions.EncodeMessage(message, false), true, lockCancellationToken, sendCancellationToken);
+
+    /// <summary>
+    /// Sends data over the underlying <see cref="WebSocket"/>.
+    /// </summary>
+    /// <param name="bytes">The bytes to send.</param>
     /// <param name="cancellationToken">The cancellation token to use.</param>
     public virtual Task SendDataAsync(byte[] bytes, CancellationToken cancellationToken) => SendDataAsync(bytes, cancellationToken, CancellationToken.None);
 

@@ -554,6 +554,16 @@ namespace PluginWebSocket.Communication.Connections
             return DisconnectAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None);
         }
 
+        public virtual Task<TResponse> SendAsync(IRequest<TIdentifier, byte[]> request, CancellationToken lockCancellationToken, CancellationToken sendCancellationToken)
+        {
+            return SendAsync<byte[]>(Client.SendDataAsync, request, lockCancellationToken, sendCancellationToken);
+        }
+
+        public virtual Task<TResponse> SendAsync(IRequest<TIdentifier, string> request, CancellationToken lockCancellationToken, CancellationToken sendCancellationToken)
+        {
+            return SendAsync<string>(Client.SendDataAsync, request, lockCancellationToken, sendCancellationToken);
+        }
+
         public virtual Task<TResponse> SendAsync(IRequest<TIdentifier, byte[]> request, CancellationToken cancellationToken)
         {
             return SendAsync(request, cancellationToken, CancellationToken.None);

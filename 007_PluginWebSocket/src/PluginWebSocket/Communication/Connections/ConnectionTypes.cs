@@ -25,5 +25,10 @@ public enum ConnectionTypes
    /// <summary>
    ///   Specifies a data frame of binary data, where the interpretation of the data is left to the application.
    /// </summary>
-   Binary = 1 << 1
+   Binary = 1 << 1,
+
+   /// <summary>
+   ///   Specifies the data frames a client connection handles: text data.
+   /// </summary>
+   Client = Text
 }

@@ -40,3 +40,22 @@ public interface ISingleWebSocketServer<TWebSocketClient>
 
 #endregion
 }
+
+/// <summary>
+///   Defines the interface for a configured WebSocket server that can host max. one client.
+/// </summary>
+/// <typeparam name="TConfiguration">
+///   The type of configuration.
+/// </typeparam>
+/// <typeparam name="TRequest">
+///   The type of WebSocket request.
+/// </typeparam>
+/// <typeparam name="TConnection">
+///   The type of WebSocket connection.
+/// </typeparam>
+/// <typeparam name="TWebSocketClient">
+///   The type of client WebSocket.
+/// </typeparam>
+public interface ISingleWebSocketServer<out TConfiguration, TRequest, TConnection, TWebSocketClient>
+ : INWebSocketServer<TConfiguration, TRequest, TConnection, TWebSocketClient>, ISingleWebSocketServer<TWebSocketClient>
+{ }

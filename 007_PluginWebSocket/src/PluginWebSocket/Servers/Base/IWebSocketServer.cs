@@ -97,3 +97,19 @@ public interface IWebSocketServer<TRequest, TConnection>
 
 #endregion
 }
+
+/// <summary>
+///   Defines the interface for a configured WebSocket server.
+/// </summary>
+/// <typeparam name="TConfiguration">
+///   The type of configuration.
+/// </typeparam>
+/// <typeparam name="TRequest">
+///   The type of WebSocket request.
+/// </typeparam>
+/// <typeparam name="TConnection">
+///   The type of WebSocket connection.
+/// </typeparam>
+public interface IWebSocketServer<out TConfiguration, TRequest, TConnection>
+ : IWebSocketServer<TRequest, TConnection>, Communication.IConfigurable<TConfiguration>
+{ }

@@ -4,8 +4,8 @@ using System.Threading.Tasks;
 using Microsoft.VisualStudio.Threading;
 using PluginWebSocket.Servers.Base.Communication;
 using PluginWebSocket.Servers.Common;
-using PluginWebSocket.Servers.Internals.Disposal;
-using PluginWebSocket.Servers.Internals.Synchronization.Tasks.Extensions;
+using Internals.Disposal;
+using Internals.Synchronization.Tasks.Extensions;
 
 namespace PluginWebSocket.Servers.Base
 {
@@ -39,7 +39,7 @@ namespace PluginWebSocket.Servers.Base
                     if (await isDisposedTask.GetAwaitable())
                         DisposeHelper.ThrowObjectDisposedException(GetType());
 
-                    return;
+                    ConnectClient(webSocket);
                 }
             }
             catch

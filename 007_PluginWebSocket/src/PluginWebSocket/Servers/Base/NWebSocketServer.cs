@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using PluginWebSocket.Servers.Base.Communication;
 using PluginWebSocket.Events;
-using PluginWebSocket.Servers.Internals.Events.Extensions;
+using Internals.Events.Extensions;
 
 namespace PluginWebSocket.Servers.Base
 {

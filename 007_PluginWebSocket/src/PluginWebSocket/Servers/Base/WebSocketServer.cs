@@ -4,9 +4,9 @@ using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.VisualStudio.Threading;
-using PluginWebSocket.Internals.Events.Extensions;
-using PluginWebSocket.Internals.Synchronization.Properties.Concurrent.Threading;
-using PluginWebSocket.Internals.Synchronization.Tasks.Extensions;
+using Internals.Events.Extensions;
+using Internals.Synchronization.Properties.Concurrent.Threading;
+using Internals.Synchronization.Tasks.Extensions;
 using PluginWebSocket.Servers.Base.Communication;
 
 namespace PluginWebSocket.Servers.Base;
@@ -167,6 +167,9 @@ public abstract class WebSocketServer<TConfiguration, TRequest, TConnection, TWe
                                     }
                                 }
                             } else {
+                                // Retrieving goes on after a request that is no WebSocket request.
+                                server.BeginRetrieveRequest(listener);
+                                completedSynchronously = true;
                                 server.UnhandledRequest?.Invoke(
                                     server, new UnhandledRequestEventArgs<TRequest>(request)
                                 );
@@ -287,6 +290,11 @@ public abstract class WebSocketServer<TConfiguration, TRequest, TConnection, TWe
         // Stop waits for the exclusive lock, so it never runs while a request is being handled.
         await using (await _listenerLock.WriteLockAsync()) {
             _listener.Stop();
+            // Stopping ends the pending retrieval, so StartAsync begins a new one and DisposeAsync
+            // does not wait for it.
+            using (var task = _isRetrieving.SetSafeValueAsync(false)) {
+                await task.GetAwaitable();
+            }
         }
     }
 

@@ -1,4 +1,4 @@
-using PluginWebSocket.Servers.Internals.Limits;
+using Internals.Limits;
 
 namespace PluginWebSocket.Servers.Common
 {

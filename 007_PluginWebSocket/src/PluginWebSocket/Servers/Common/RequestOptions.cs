@@ -1,7 +1,6 @@
 using System;
 using System.Net.WebSockets;
 using System.Threading;
-using PluginWebSocket.Servers.Internals.Conditions;
 
 namespace PluginWebSocket.Servers.Common
 {

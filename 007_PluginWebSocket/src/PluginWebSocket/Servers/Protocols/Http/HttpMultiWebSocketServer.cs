@@ -29,7 +29,7 @@ namespace PluginWebSocket.Servers.Protocols.Http
         /// <summary>
         /// The port is 0, so Start scans minPort to maxPort and binds the first free one.
         /// </summary>
-        public HttpMultiWebSocketServer(WebSocketProtocol protocol, System.Net.IPAddress address, ushort minPort, ushort maxPort) : this(protocol, address, default, new(minPort, maxPort))
+        public HttpMultiWebSocketServer(WebSocketProtocol protocol, System.Net.IPAddress address, ushort minPort, ushort maxPort) : this(protocol, address, default, new Internals.Limits.Range<ushort>(minPort, maxPort))
         {
         }
 

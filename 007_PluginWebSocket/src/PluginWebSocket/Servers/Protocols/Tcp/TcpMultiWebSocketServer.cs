@@ -4,7 +4,6 @@ using System.Net.WebSockets;
 using PluginWebSocket.Clients;
 using PluginWebSocket.Servers.Base;
 using PluginWebSocket.Servers.Base.Communication;
-using PluginWebSocket.Servers.Details.Extensions;
 using PluginWebSocket.Servers.Protocols.Tcp.Communication;
 using PluginWebSocket.Servers.Protocols.Tcp.Communication.Security;
 using Internals.Events.Extensions;

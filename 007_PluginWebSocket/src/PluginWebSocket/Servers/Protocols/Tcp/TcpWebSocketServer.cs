@@ -1,13 +1,9 @@
 using System;
 using System.IO;
-using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Reflection;
 using PluginWebSocket.Clients;
-using PluginWebSocket.Clients.Extensions.Diagnostics;
 using PluginWebSocket.Servers.Base.Communication;
-using PluginWebSocket.Servers.Details;
-using PluginWebSocket.Servers.Details.Extensions.Diagnostics;
 using PluginWebSocket.Servers.Protocols.Tcp.Communication;
 using Internals.Runtime;
 

@@ -11,10 +11,10 @@ namespace PluginWebSocket.Servers.Protocols.Http.Communication
         #region Fields and constants (private)
 
         /// <summary>
-        /// 2147467259 equals the HResult 0x80004005 (E_FAIL).
+        /// -2147467259 equals the HResult 0x80004005 (E_FAIL).
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private const int ErrorRegistrationExists = 2147467259;
+        private const int ErrorRegistrationExists = -2147467259;
 
         /// <summary>
         /// 183 is the Win32 code ERROR_ALREADY_EXISTS. Only this and the HResult above count as
@@ -24,7 +24,7 @@ namespace PluginWebSocket.Servers.Protocols.Http.Communication
         private const int ErrorAlreadyExists = 183;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly System.Net.HttpListener _listener;
+        private System.Net.HttpListener _listener;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private readonly string _scheme;
@@ -184,7 +184,11 @@ namespace PluginWebSocket.Servers.Protocols.Http.Communication
                 catch (HttpListenerException exception)
                 {
                     if (exception.HResult == ErrorRegistrationExists || exception.NativeErrorCode == ErrorAlreadyExists)
+                    {
+                        // A listener whose start failed stays closed, so the next port gets a new one.
+                        _listener = new();
                         return exception;
+                    }
                     throw;
                 }
             }
