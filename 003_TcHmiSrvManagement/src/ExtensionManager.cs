@@ -5,7 +5,7 @@ using System.Diagnostics.Contracts;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using System.Synchronization;
+using Internals.Synchronization.Properties.Concurrent;
 using System.Threading;
 using TcHmiSrv.Core;
 
@@ -76,7 +76,7 @@ namespace TcHmiSrv.Management
             }
             else
             {
-                typeFullName = attribute.FullName;
+                typeFullName = attribute.Type.FullName;
             }
 
             // The lookup returns null instead of throwing when the class is absent, which the
@@ -272,7 +272,7 @@ namespace TcHmiSrv.Management
 
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly ThreadSafeProperty<bool> _isDisposed = new ThreadSafeProperty<bool>(false);
+        private readonly AdvancedThreadSafeProperty<bool> _isDisposed = new AdvancedThreadSafeProperty<bool>(false);
 
         /// <summary>
         /// Gets a <see cref="bool" /> indicating whether this instance has been disposed.
@@ -282,8 +282,8 @@ namespace TcHmiSrv.Management
         /// </value>
         public bool IsDisposed
         {
-            get { return _isDisposed.Value; }
-            private set { _isDisposed.Value = value; }
+            get { return _isDisposed.SafeValue; }
+            private set { _isDisposed.SafeValue = value; }
         }
 
 
@@ -294,12 +294,12 @@ namespace TcHmiSrv.Management
         /// </summary>
         private void Dispose(bool disposing)
         {
-            _isDisposed.EnterUpgradeableReadLock();
+            _isDisposed.ValueLock.EnterUpgradeableReadLock();
 
             try
             {
                 // A second Dispose call finds the flag set and does nothing.
-                if (!_isDisposed)
+                if (!_isDisposed.UnsafeValue)
                 {
                     if (disposing)
                     {
@@ -328,7 +328,7 @@ namespace TcHmiSrv.Management
             }
             finally
             {
-                _isDisposed.ExitUpgradeableReadLock();
+                _isDisposed.ValueLock.ExitUpgradeableReadLock();
             }
         }
 

@@ -1,3 +1,5 @@
+using TcHmiSrv.Core;
+
 namespace TcHmiSrv.Management
 {
 	public interface IExtension

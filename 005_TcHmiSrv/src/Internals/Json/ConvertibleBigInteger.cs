@@ -108,7 +108,7 @@ namespace Internals.Json
                     {
                         return TypeCode.UInt32;
                     }
-                    if (_value <= long.MaxValue)
+                    if (_value <= ulong.MaxValue)
                     {
                         return TypeCode.UInt64;
                     }

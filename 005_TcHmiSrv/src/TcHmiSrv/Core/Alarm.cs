@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using TcHmiSrv.Core.Duplication;
-using TcHmiSrv.Core.Internals.Functions;
-using TcHmiSrv.Core.Internals.Reference;
+using Internals.Functions;
+using Internals.Reference;
 using TcHmiSrv.Core.Validators;
 
 namespace TcHmiSrv.Core

@@ -5,8 +5,8 @@ using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using TcHmiSrv.Core.Duplication;
-using TcHmiSrv.Core.Internals.Functions;
-using TcHmiSrv.Core.Internals.Reference;
+using Internals.Functions;
+using Internals.Reference;
 using TcHmiSrv.Core.Substitution;
 
 namespace TcHmiSrv.Core

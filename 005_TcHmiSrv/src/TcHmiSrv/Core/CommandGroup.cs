@@ -6,9 +6,9 @@ using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using TcHmiSrv.Core.Duplication;
-using TcHmiSrv.Core.Internals.Collections.Generic.Extensions;
-using TcHmiSrv.Core.Internals.Functions;
-using TcHmiSrv.Core.Internals.Reference;
+using Internals.Collections.Generic.Extensions;
+using Internals.Functions;
+using Internals.Reference;
 using TcHmiSrv.Core.Substitution;
 
 namespace TcHmiSrv.Core
@@ -97,6 +97,16 @@ namespace TcHmiSrv.Core
         public CommandGroup(string domain, IEnumerable<Command> commands)
             : this(domain, new List<Command>(commands))
         { }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="CommandGroup"/> class that holds the
+        /// specified list itself, not a copy of it.
+        /// </summary>
+        public CommandGroup(string domain, IList<Command> commands)
+        {
+            _domain = new DefaultNonNullable<string>(string.Empty) { Value = domain };
+            _commands = commands.ThrowIfNull(nameof(commands));
+        }
 
         #endregion
 

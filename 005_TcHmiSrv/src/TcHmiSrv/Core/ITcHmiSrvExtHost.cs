@@ -2,7 +2,6 @@ namespace TcHmiSrv.Core
 {
 	using System;
 	using TcHmiSrv.Core.Listeners;
-	using TcHmiSrv.Core.ReverseTcCmd;
 
 	/// <summary>
 	/// Provides the interface to TwinCAT HMI Server functionalities.

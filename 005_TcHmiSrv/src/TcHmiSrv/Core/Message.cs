@@ -4,8 +4,8 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using TcHmiSrv.Core.Duplication;
-using TcHmiSrv.Core.Internals.Functions;
-using TcHmiSrv.Core.Internals.Reference;
+using Internals.Functions;
+using Internals.Reference;
 using TcHmiSrv.Core.Validators;
 
 namespace TcHmiSrv.Core

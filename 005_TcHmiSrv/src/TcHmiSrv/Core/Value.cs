@@ -9,8 +9,8 @@ using System.Text;
 using System.Xml;
 using TcHmiSrv.Core.Duplication;
 using TcHmiSrv.Core.Duplication.Extensions;
-using TcHmiSrv.Core.Internals.Conversions;
-using TcHmiSrv.Core.Internals.Functions;
+using Internals.Conversions;
+using Internals.Functions;
 using TcHmiSrv.Core.Substitution;
 using TcHmiSrv.Core.Tools.Queries;
 using TcHmiSrv.Core.Validators;
@@ -348,6 +348,16 @@ namespace TcHmiSrv.Core
         }
 
         #region Constructors
+
+        /// <summary>
+        /// Initializes a new <see cref="Value"/> instance with the type and payload of another
+        /// value. A collection payload is shared, not copied.
+        /// </summary>
+        /// <param name="value">The value to copy.</param>
+        public Value(Value value)
+            : this(value.ThrowIfNull()._type, value._value)
+        {
+        }
 
         /// <summary>
         /// Initializes a new instance of <see cref="Value"/>.

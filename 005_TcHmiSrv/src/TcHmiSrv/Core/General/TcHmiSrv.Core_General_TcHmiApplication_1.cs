@@ -34,6 +34,15 @@ namespace TcHmiSrv.Core.General
         public static ITcHmiSrvExtAsyncTimeoutHost AsyncTimeoutHost => s_host;
 
         /// <summary>
+        /// Gets the host as the obsolete synchronous host, used by <see cref="TcHmiLogger"/>.
+        /// </summary>
+        /// <value>
+        /// The host, or <see langword="null"/> if it does not implement <see cref="ITcHmiSrvExtHost"/>.
+        /// </value>
+        [Obsolete("TcHmiApplication.Host is obsolete. Use TcHmiApplication.AsyncHost instead.")]
+        public static ITcHmiSrvExtHost Host => s_host as ITcHmiSrvExtHost;
+
+        /// <summary>
         /// Gets a deep copy of the context of the TwinCAT HMI server extension.
         /// </summary>
         /// <value>

@@ -4,7 +4,7 @@ namespace TcHmiSrv.Core.Listeners
     using Internals.Events.Extensions;
     using System;
     using System.Threading.Tasks;
-    using static AlarmProviderListenerEventArgs;
+    using AlarmProviderListenerEventArgs;
 
     /// <summary>
     /// Dispatches alarm provider callbacks from the server to handlers, both synchronous and

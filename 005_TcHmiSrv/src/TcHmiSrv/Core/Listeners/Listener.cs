@@ -52,7 +52,7 @@ namespace TcHmiSrv.Core.Listeners
                         if(TcHmiApplication.AsyncHost is ITcHmiSrvExtAsyncHost asyncHost) {
                             if (TcHmiApplication.Context is Context context) {
                                 var error = asyncHost.RegisterListener(context, this, this.DefaultSettings);
-                                if (error != ErrorValue.TC_HMI_E_NO_ERROR) {
+                                if (error != ErrorValue.HMI_SUCCESS) {
                                     // Throwing here skips adding the hash code, so the count stays
                                     // empty and the next attach retries registration.
                                     throw new TcHmiException("Register listener failed.", error);

@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
 using TcHmiSrv.Core.Events;
-using TcHmiSrv.Core.Internals.Events.Extensions;
+using Internals.Events.Extensions;
 using TcHmiSrv.Core.Listeners.SubscriptionListenerEventArgs;
 
 namespace TcHmiSrv.Core.Listeners

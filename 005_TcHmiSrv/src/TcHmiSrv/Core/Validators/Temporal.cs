@@ -17,7 +17,7 @@ namespace TcHmiSrv.Core.Validators
             return value.ToString("o", provider);
         }
 
-        public static DateTime ValidateDateTime(DateTime value)
+        public static DateTime ValidateDateTime(this DateTime value)
         {
             // Converts to UTC before the range check. A Local or Unspecified value is shifted by
             // the local offset, and that shift can move it across a range bound.
@@ -32,7 +32,7 @@ namespace TcHmiSrv.Core.Validators
             return result;
         }
 
-        public static long ValidateTicks(long ticks)
+        public static long ValidateTicks(this long ticks)
         {
             // Both bounds are inclusive, and ticks are compared against the range limits directly.
             if (ticks < DateTimeRange.MinValue.Ticks || ticks > DateTimeRange.MaxValue.Ticks)

@@ -20,7 +20,18 @@ namespace Internals.Json.Newtonsoft.Converters
     /// <param name="jsonType">The possible types of JSON the converter will deserialize.</param>
     /// <exception cref="ArgumentException">JSON type cannot be '{<paramref name="jsonType"/>}'.</exception>
     protected DirectJsonCreator(JsonType jsonType)
-      : base(jsonType, EqualityComparer<T>.Default, true)
+      : this(jsonType, EqualityComparer<T>.Default)
+    {
+    }
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="DirectJsonCreator{T}"/> class.
+    /// </summary>
+    /// <param name="jsonType">The possible types of JSON the converter will deserialize.</param>
+    /// <param name="comparer">The comparer that tells whether a value is the default one.</param>
+    /// <exception cref="ArgumentException">JSON type cannot be '{<paramref name="jsonType"/>}'.</exception>
+    protected DirectJsonCreator(JsonType jsonType, IEqualityComparer<T> comparer)
+      : base(jsonType, comparer, true)
     {
     }
 

@@ -10,13 +10,9 @@ using Internals.Collections.Generic.Extensions;
 using Internals.Synchronization.Tasks.Extensions;
 using Microsoft.VisualStudio.Threading;
 using TcHmiSrv.Core.General;
-using TcHmiSrv.Core.Tools.Base;
 using TcHmiSrv.Core.Tools.Json.Extensions;
-using TcHmiSrv.Core.Tools.Json.Schema;
 using TcHmiSrv.Core.Tools.Resolving;
 using TcHmiSrv.Core.Tools.Resolving.Handlers;
-using Value = TcHmiSrv.Core.Tools.Variant.Value;
-using ValueType = TcHmiSrv.Core.Tools.Variant.ValueType;
 
 namespace TcHmiSrv.Core.Tools.DynamicSymbols
 {
@@ -168,7 +164,7 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols
 
                     public override Value ToValue()
                     {
-                        return new Value(this);
+                        return new Value((Value)this);
                     }
 
                     #endregion
@@ -427,7 +423,7 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols
                         throw new ArgumentException("Combined JSON schemas must be an array.", nameof(value));
                     }
 
-                    foreach (var item in combined)
+                    foreach (Value item in combined)
                     {
                         ThrowIfNotNull(ReadElement(item, element, references));
                     }
@@ -459,7 +455,7 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols
 
                     // While gathering, named properties are walked first, and
                     // "additionalProperties" is then walked as well.
-                    foreach (var pair in properties)
+                    foreach (KeyValuePair<string, Value> pair in properties)
                     {
                         ThrowIfNotNull(ReadElement(pair.Value, element, references));
                     }

@@ -35,7 +35,7 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols
                 // With allOf, each part may add definitions, so the dictionary is created up front
                 // rather than adopted from the first part.
                 _definitions = EmptyDefinitions;
-                foreach (var value in allOf)
+                foreach (Value value in allOf)
                 {
                     // A part with writeValue takes its definitions and identifier from writeValue,
                     // not from the part itself.
@@ -172,7 +172,7 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols
                 }
                 else
                 {
-                    foreach (var pair in definitions)
+                    foreach (KeyValuePair<string, Value> pair in definitions)
                     {
                         var name = pair.Key;
                         var key = escapeUris ? Uri.UnescapeDataString(name) : name;

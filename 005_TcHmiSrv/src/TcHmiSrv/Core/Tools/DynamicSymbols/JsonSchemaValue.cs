@@ -50,6 +50,12 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols
 
         public JsonSchemaValue(JSchema schema) : this(Convert(schema, false))
         { }
+
+        /// <summary>
+        /// Takes the symbol schema and the definitions that the container split apart.
+        /// </summary>
+        internal JsonSchemaValue(JsonSchemaContainer container) : this(container.ThrowIfNull().Symbol, container.Definitions.ConvertValues((Value definition) => new Definition(definition)))
+        { }
         #endregion Constructors
 
         #region Properties
@@ -89,7 +95,7 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols
                 }
 
                 var map = new Dictionary<string, Definition>(definitions.Count);
-                foreach (var definition in definitions)
+                foreach (KeyValuePair<string, Value> definition in definitions)
                 {
                     map.Add(definition.Key, new Definition(definition.Value));
                 }

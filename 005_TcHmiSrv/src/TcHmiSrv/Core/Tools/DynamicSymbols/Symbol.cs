@@ -5,7 +5,7 @@ using System.Linq;
 using System.Diagnostics;
 using System.Globalization;
 using TcHmiSrv.Core.Duplication.Extensions;
-using TcHmiSrv.Core.Internals.Collections.Generic.Extensions;
+using Internals.Collections.Generic.Extensions;
 using TcHmiSrv.Core.Tools.Management;
 using TcHmiSrv.Core.Tools.Queries;
 using TcHmiSrv.Core.Tools.Resolving;
@@ -359,7 +359,7 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols
                 obj = schema;
             }
 
-            return new JsonSchemaValue(JsonSchemaContainer.FromValue(obj));
+            return new JsonSchemaValue(JsonSchemaContainer.FromValue(obj, false));
         }
 
         /// <summary>

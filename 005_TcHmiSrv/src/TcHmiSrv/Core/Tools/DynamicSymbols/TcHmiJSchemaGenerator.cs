@@ -35,7 +35,7 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols
     // Static constructor
     static TcHmiJSchemaGenerator()
     {
-      License.RegisterLicense("JSON-SCHEMA-LICENSE-KEY-PLACEHOLDER");
+      Newtonsoft.Json.Schema.License.RegisterLicense("JSON-SCHEMA-LICENSE-KEY-PLACEHOLDER");
     }
 
     // Constructor

@@ -8,6 +8,19 @@ namespace TcHmiSrv.Core.Tools.Json
     /// </summary>
     public partial class JsonValue : Value, IEquatable<JsonValue>
     {
+        #region Constructors
+
+        /// <summary>
+        /// Holds the JSON text of the specified value.
+        /// </summary>
+        /// <param name="value">The value to write as JSON.</param>
+        public JsonValue(Value value)
+            : base(value.ThrowIfNull().ToJson())
+        {
+        }
+
+        #endregion Constructors
+
         #region Internal Fields
 
         /// <summary>

@@ -152,6 +152,7 @@ namespace TcHmiSrv.Core.Tools.Queries
                 // the indexer rather than an ArgumentException.
                 IComparator comparator = s_comparators[(String)filter["comparator"]];
                 Value value = filter["value"];
+                String path = (String)(filter.TryGetValue("path", out Value pathValue) ? pathValue : null);
                 if (expression == null)
                 {
                     if (combinator != Combinator.None)
@@ -159,9 +160,7 @@ namespace TcHmiSrv.Core.Tools.Queries
                         throw new ArgumentException("Filters must not start with a logical combination.", nameof(filters));
                     }
 
-                    // Only the first comparator keeps its "path"; later comparators are built
-                    // without one by CombinationExpression.
-                    expression = new ComparisonExpression(comparator, value, (String)(filter.TryGetValue("path", out Value path) ? path : null));
+                    expression = new ComparisonExpression(comparator, value, path);
                     continue;
                 }
 
@@ -172,7 +171,7 @@ namespace TcHmiSrv.Core.Tools.Queries
 
                 // Wraps the expression so far as the left side; for [a, AND, b, OR, c] this gives
                 // (a AND b) OR c.
-                expression = new CombinationExpression(expression, comparator, value, combinator);
+                expression = new CombinationExpression(expression, comparator, value, path, combinator);
                 combinator = Combinator.None;
             }
 
@@ -585,8 +584,8 @@ namespace TcHmiSrv.Core.Tools.Queries
                 _combinator = combinator;
             }
 
-            public CombinationExpression(IExpression expression, IComparator comparator, Value value, Combinator combinator)
-                : this(expression, new ComparisonExpression(comparator, value), combinator)
+            public CombinationExpression(IExpression expression, IComparator comparator, Value value, String path, Combinator combinator)
+                : this(expression, new ComparisonExpression(comparator, value, path), combinator)
             {
             }
 

@@ -17,7 +17,7 @@ namespace TcHmiSrv.Core.Tools.Json.Extensions
         public static string ToJson(this Value value, bool format) => ToJson(value, format, enableAdvancedConversions: false);
         public static string ToJson(this Value value) => TcHmiJsonSerializer.Serialize(ValueJsonConverter.DefaultConverter, value);
         public static Value FromJson(string value, bool enableAdvancedConversions) => TcHmiJsonSerializer.Deserialize(enableAdvancedConversions ? ValueJsonConverter.AdvancedConverter : ValueJsonConverter.DefaultConverter, value);
-        public static Value FromJson(string value) => FromJson(value, enableAdvancedConversions: false);
+        public static Value FromJson(this string value) => FromJson(value, enableAdvancedConversions: false);
         /// <summary>
         /// Wraps the value in a new JsonValue on every call.
         /// </summary>

@@ -93,7 +93,7 @@ namespace TcHmiSrv.Core.Tools.Net.Http
 					throw new ArgumentException($"An HTTP request header must contain exactly one element.", nameof(requestHeaders));
 				}
 
-				var keyValuePair = requestHeader.First();
+				var keyValuePair = requestHeader.First<KeyValuePair<string, Value>>();
 
 				var key = keyValuePair.Key;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using TcHmiSrv.Core.Internals.Collections.Generic.Extensions;
+using Internals.Collections.Generic.Extensions;
 
 namespace TcHmiSrv.Core.Tools.Net.Http
 {

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Net;
 using System.Text;
-using TcHmiSrv.Core.Internals.Synchronization.Properties;
+using Internals.Synchronization.Properties;
 
 namespace TcHmiSrv.Core.Tools.Net.Http
 {

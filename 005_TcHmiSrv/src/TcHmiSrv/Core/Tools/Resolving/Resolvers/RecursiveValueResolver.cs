@@ -120,7 +120,7 @@ namespace TcHmiSrv.Core.Tools.Resolving.Resolvers
                     return current[int.Parse(element, CultureInfo.InvariantCulture)];
 
                 case ValueType.Struct:
-                case ValueType.Array:
+                case ValueType.Map:
                     return current[element];
 
                 case ValueType.Event:
@@ -160,7 +160,7 @@ namespace TcHmiSrv.Core.Tools.Resolving.Resolvers
                     }
 
                 case ValueType.Struct:
-                case ValueType.Array:
+                case ValueType.Map:
                     current[element] = value;
                     return current[element];
 

@@ -39,7 +39,7 @@ namespace TcHmiSrv.Core.Tools.Resolving.Resolvers
                     return current[int.Parse(element, CultureInfo.InvariantCulture)];
 
                 case ValueType.Struct:
-                case ValueType.Array:
+                case ValueType.Map:
                     return current[element];
 
                 case ValueType.Event:
@@ -78,7 +78,7 @@ namespace TcHmiSrv.Core.Tools.Resolving.Resolvers
                     }
 
                 case ValueType.Struct:
-                case ValueType.Array:
+                case ValueType.Map:
                     current[element] = Convert(value, converter);
                     return current[element];
 

@@ -3,8 +3,8 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
-using TcHmiSrv.Internals.Standard.Extensions;
-using TcHmiSrv.Internals.Synchronization.Properties;
+using Internals.Standard.Extensions;
+using Internals.Synchronization.Properties;
 using TcHmiSrv.Core.Tools.Net.Http.Compression;
 
 namespace TcHmiSrv.Core.Tools.Net.Http.Factories
@@ -245,7 +245,7 @@ namespace TcHmiSrv.Core.Tools.Net.Http.Factories
                 {
                     var headers = CreateResponseHeaders(count, length) ?? throw new InvalidOperationException("HTTP response headers cannot be null.");
 
-                    if (headers.TryGetValue("Content-Length", out var value))
+                    if (headers.TryGetValue("Content-Length", out string value))
                     {
                         // The parsed length is what CheckCompleted later compares against the
                         // running byte total.

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using TcHmiSrv.Core.Tools.Net.Http.Compression;
-using TcHmiSrv.Internals.Standard.Extensions;
+using Internals.Standard.Extensions;
 
 namespace TcHmiSrv.Core.Tools.Net.Http.Factories
 {

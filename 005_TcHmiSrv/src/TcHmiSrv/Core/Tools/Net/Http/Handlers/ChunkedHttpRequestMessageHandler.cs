@@ -6,7 +6,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using TcHmiSrv.Core.Tools.Net.Http.Compression;
-using TcHmiSrv.Internals.Standard.Extensions;
+using Internals.Standard.Extensions;
 
 namespace TcHmiSrv.Core.Tools.Net.Http.Handlers
 {
@@ -37,7 +37,7 @@ namespace TcHmiSrv.Core.Tools.Net.Http.Handlers
 
             // The raw header value is kept as is and is later used as a single compressor name, so
             // a list of several encodings would not match any one key.
-            ContentEncoding = headers != null && headers.TryGetValue("Content-Encoding", out var value)
+            ContentEncoding = headers != null && headers.TryGetValue("Content-Encoding", out string value)
                 ? value
                 : null;
         }

@@ -165,7 +165,7 @@ namespace TcHmiSrv.Core.Tools.Net.Http.Managers
 				// or "Content-Length". When both or neither are present, an ArgumentException is
 				// thrown.
 				if (string.Equals(
-							headers.TryGetValue("Transfer-Encoding", out var value) ? value : null,
+							headers.TryGetValue("Transfer-Encoding", out string value) ? value : null,
 							"chunked",
 							StringComparison.OrdinalIgnoreCase)
 							^ headers.ContainsKey("Content-Length"))

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using TcHmiSrv.Core.Tools.Net.Http.Handlers;
-using TcHmiSrv.Internals.Standard.Extensions;
+using Internals.Standard.Extensions;
 
 namespace TcHmiSrv.Core.Tools.Net.Http.Managers
 {

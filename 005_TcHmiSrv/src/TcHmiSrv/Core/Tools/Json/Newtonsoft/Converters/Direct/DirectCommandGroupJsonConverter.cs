@@ -1,11 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.Globalization;
-using TcHmiSrv.Core.Internals.Json;
-using TcHmiSrv.Core.Internals.Json.Newtonsoft.Converters;
-using TcHmiSrv.Core.Internals.Json.Newtonsoft.Converters.Collections;
-using TcHmiSrv.Core.Internals.Json.Newtonsoft.Extensions;
-using TcHmiSrv.Core.Internals.Synchronization;
+using Internals.Json;
+using Internals.Json.Newtonsoft.Converters;
+using Internals.Json.Newtonsoft.Converters.Collections;
+using Internals.Json.Newtonsoft.Extensions;
+using Internals.Synchronization;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 

@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
-using TcHmiSrv.Core.Internals.Json;
-using TcHmiSrv.Core.Internals.Json.Newtonsoft.Converters;
-using TcHmiSrv.Core.Internals.Json.Newtonsoft.Extensions;
-using TcHmiSrv.Core.Internals.Synchronization;
+using Internals.Json;
+using Internals.Json.Newtonsoft.Converters;
+using Internals.Json.Newtonsoft.Extensions;
+using Internals.Synchronization;
 using Newtonsoft.Json;
 
 namespace TcHmiSrv.Core.Tools.Json.Newtonsoft.Converters.Direct

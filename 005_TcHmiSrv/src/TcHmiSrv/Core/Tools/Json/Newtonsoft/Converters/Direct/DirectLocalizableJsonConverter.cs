@@ -4,11 +4,11 @@ using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using Newtonsoft.Json;
-using TcHmiSrv.Core.Internals;
-using TcHmiSrv.Core.Internals.Json;
-using TcHmiSrv.Core.Internals.Json.Newtonsoft.Converters;
-using TcHmiSrv.Core.Internals.Json.Newtonsoft.Extensions;
-using TcHmiSrv.Core.Internals.Synchronization;
+using Internals;
+using Internals.Json;
+using Internals.Json.Newtonsoft.Converters;
+using Internals.Json.Newtonsoft.Extensions;
+using Internals.Synchronization;
 
 namespace TcHmiSrv.Core.Tools.Json.Newtonsoft.Converters.Direct
 {
@@ -79,7 +79,7 @@ namespace TcHmiSrv.Core.Tools.Json.Newtonsoft.Converters.Direct
 				// the collection is left already cleared.
 				if (type == ValueType.Map || type == ValueType.Struct)
 				{
-					foreach (var tuple in parameters)
+					foreach (KeyValuePair<string, Value> tuple in parameters)
 					{
 						loc_parameters.Add(tuple);
 					}

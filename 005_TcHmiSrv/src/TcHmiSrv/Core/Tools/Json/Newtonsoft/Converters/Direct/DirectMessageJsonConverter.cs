@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Newtonsoft.Json;
-using TcHmiSrv.Core.Internals;
-using TcHmiSrv.Core.Internals.Json.Newtonsoft.Converters;
-using TcHmiSrv.Core.Internals.Json.Newtonsoft.Extensions;
-using TcHmiSrv.Core.Internals.Synchronization;
+using Internals;
+using Internals.Json.Newtonsoft.Converters;
+using Internals.Json.Newtonsoft.Extensions;
+using Internals.Synchronization;
 
 namespace TcHmiSrv.Core.Tools.Json.Newtonsoft.Converters.Direct
 {

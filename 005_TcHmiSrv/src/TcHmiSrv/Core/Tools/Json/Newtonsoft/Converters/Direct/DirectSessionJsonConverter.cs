@@ -4,10 +4,10 @@ using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using Newtonsoft.Json;
-using TcHmiSrv.Core.Internals;
-using TcHmiSrv.Core.Internals.Json;
-using TcHmiSrv.Core.Internals.Json.Newtonsoft.Converters;
-using TcHmiSrv.Core.Internals.Json.Newtonsoft.Extensions;
+using Internals;
+using Internals.Json;
+using Internals.Json.Newtonsoft.Converters;
+using Internals.Json.Newtonsoft.Extensions;
 
 namespace TcHmiSrv.Core.Tools.Json.Newtonsoft.Converters.Direct
 {

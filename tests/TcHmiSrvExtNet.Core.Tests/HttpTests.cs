@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+using TcHmiSrv.Core;
+using TcHmiSrv.Core.Tools.Net.Http;
+using TcHmiSrv.Core.Tools.Net.Http.Compression;
+using TcHmiSrv.Core.Tools.Net.Http.Factories;
+using TcHmiSrv.Core.Tools.Net.Http.Managers;
+
+namespace TcHmiSrvExtNet.Core.Tests;
+
+public class HttpTests
+{
+    private sealed class UnseekableStream(byte[] bytes) : MemoryStream(bytes)
+    {
+        public override bool CanSeek => false;
+    }
+
+    private static string Text(HttpResponseMessage message) => Encoding.ASCII.GetString(message.Body);
+
+    [Fact]
+    public void ChunkedResponse_FramesEachReadAsAChunkAndEndsWithAnEmptyOne()
+    {
+        using var factory = new ChunkedHttpResponseMessageFactory(new UnseekableStream(Encoding.ASCII.GetBytes("abcdefghij")));
+        var next = new Value("next");
+
+        var first = factory.Read(4, next);
+        Assert.Equal("chunked", first.Headers.GetFirstValue("Transfer-Encoding"));
+        Assert.Equal(new[] { "4\r\nabcd\r\n", "4\r\nefgh\r\n", "2\r\nij\r\n" }, new[] { Text(first), Text(factory.Read(4, next)), Text(factory.Read(4, next)) });
+        Assert.False(factory.IsCompleted);
+
+        var last = factory.Read(4, next);
+        Assert.Equal("0\r\n\r\n", Text(last));
+        Assert.True(factory.IsCompleted);
+        Assert.Null(last.Next);
+    }
+
+    [Fact]
+    public void GZipChunkedUpload_WritesTheUncompressedFile()
+    {
+        var directory = Directory.CreateTempSubdirectory().FullName;
+        var content = Encoding.UTF8.GetBytes(string.Concat(System.Linq.Enumerable.Repeat("upload data ", 500)));
+        using var factory = new ChunkedHttpResponseMessageFactory(new MemoryStream(content), Compressor.GZip);
+        using var manager = new UriBasedFileUploadHttpRequestMessageManager(directory);
+        var context = new Context();
+        HttpResponseMessage response = null;
+
+        Assert.Equal("gzip", factory.ContentEncoding);
+        while (!factory.IsCompleted)
+        {
+            var chunk = factory.Read(1000, "next");
+            var request = new Value
+            {
+                { "id", 1L },
+                { "request", "PUT /Config/ExtensionData/up.txt HTTP/1.1" },
+                { "headers", new Value(new List<Value> { new Value { { "Transfer-Encoding", "chunked" } }, new Value { { "Content-Encoding", "gzip" } } }) },
+                { "body", chunk.Body.ToArray() },
+            };
+            response = manager.Write(context, new HttpRequestMessage(request));
+        }
+
+        Assert.Equal(HttpStatusCode.Created, (HttpStatusCode)response.Status);
+        Assert.Equal(content, File.ReadAllBytes(Path.Combine(directory, "up.txt")));
+        Directory.Delete(directory, true);
+    }
+}
