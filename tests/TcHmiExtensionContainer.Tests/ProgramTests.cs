@@ -2,8 +2,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
+using TcHmiExtensionContainer.Interop.Tests;
 
 namespace TcHmiExtensionContainer.Tests;
 
@@ -51,10 +53,15 @@ public sealed class ProgramTests : IDisposable
             : Compile(Path.Combine(_root, "ext"), "MyExt", "public class Ext {}");
     }
 
+    private static void Copy(string directory, string target)
+    {
+        foreach (var file in Directory.GetFiles(directory))
+            File.Copy(file, Path.Combine(Directory.CreateDirectory(target).FullName, Path.GetFileName(file)), true);
+    }
+
     private (int ExitCode, string Output, string Error) Run(params string[] arguments)
     {
-        foreach (var file in Directory.GetFiles(AppContext.BaseDirectory))
-            File.Copy(file, Path.Combine(_root, Path.GetFileName(file)), true);
+        Copy(AppContext.BaseDirectory, _root);
         var host = Environment.ProcessPath!;
         var start = new ProcessStartInfo(Path.GetFileNameWithoutExtension(host) == "dotnet" ? host : "dotnet") { WorkingDirectory = _root, RedirectStandardOutput = true, RedirectStandardError = true };
         start.ArgumentList.Add(Path.Combine(_root, "TcHmiExtensionContainer.dll"));
@@ -81,6 +88,22 @@ public sealed class ProgramTests : IDisposable
         Assert.Contains("2.5.0.0", output);
         Assert.Contains($"--assembly-path={extension}", output);
         Assert.Contains("--x=y", output);
+    }
+
+    [Fact]
+    public async Task Start_RunsTheRealInteropWhichConnectsAndReturnsWhenThePeerCloses()
+    {
+        // The real API: the Core of the build and, beside it, the Interop with what it needs.
+        var core = typeof(TcHmiSrv.Core.Value).Assembly.Location;
+        var api = Path.Combine(_root, "API", typeof(TcHmiSrv.Core.Value).Assembly.GetName().Version!.ToString());
+        Copy(AppContext.BaseDirectory, Path.Combine(api, "net10.0"));
+        File.Copy(core, Path.Combine(api, "TcHmiSrvExtNet.Core.dll"));
+        var extension = Compile(Path.Combine(_root, "ext"), "MyExt", "namespace MyExt { public class MyExt { public TcHmiSrv.Core.ErrorValue Init() => 0; } }", false, core);
+        Copy(AppContext.BaseDirectory, _root);
+
+        await using var peer = await Peer.StartAsync(Path.Combine(_root, "TcHmiExtensionContainer.dll"), _root, $"--assembly-path={extension}");
+
+        Assert.Equal(0, (await peer.CloseAsync()).ExitCode);
     }
 
     [Fact]

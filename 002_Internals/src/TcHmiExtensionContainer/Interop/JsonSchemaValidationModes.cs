@@ -6,7 +6,7 @@ namespace TcHmiExtensionContainer.Interop
     /// The values can be combined, so Send | Receive validates both directions.
     /// </summary>
     [Flags]
-    internal enum JsonSchemaValidationModes
+    public enum JsonSchemaValidationModes
     {
         None = 0,
         Send = 1 << 0,

@@ -21,7 +21,7 @@ namespace TcHmiExtensionContainer.Interop.Communication
         /// The base gets a null request serializer; ToString is overridden to use the response
         /// serializer instead.
         /// </summary>
-        private ClientResponse(Func<ResponseData, String> serializeResponse, ResponseData data) : base(null, data._request)
+        internal ClientResponse(Func<ResponseData, String> serializeResponse, ResponseData data) : base(null, data._request)
         {
             _serializeResponse = serializeResponse;
             _responseData = data;

@@ -5,7 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 
-using Internals.Synchronization.Properties;
+using Internals.Synchronization.Properties.Concurrent;
 
 using TcHmiSrv.Core;
 using TcHmiSrv.Core.General;
@@ -67,11 +67,7 @@ namespace TcHmiExtensionContainer.Interop.Proxy
             Assembly assembly = raw ? Assembly.Load(File.ReadAllBytes(path)) : Assembly.LoadFrom(path);
 
             _location = assembly.Location;
-            // TcHmiApplication is shared static state, so every write to it takes SyncRoot.
-            lock (TcHmiApplication.SyncRoot)
-            {
-                TcHmiApplication.Path = Directory;
-            }
+            TcHmiApplication.Path = Directory;
 
             ServerExtensionTypeAttribute attribute = assembly.GetCustomAttribute<ServerExtensionTypeAttribute>();
             // Without the attribute the type name is the file name used as both namespace and
@@ -149,46 +145,22 @@ namespace TcHmiExtensionContainer.Interop.Proxy
                     }
 
 
-                    ParameterInfo[] parameterInfos = methodInfo.GetParameters();
-
                     int argumentCount = arguments.Length;
+                    // Host, context and settings come first; they set up TcHmiApplication.
+                    if (argumentCount < 3)
+                    {
+                        throw new TargetParameterCountException(string.Format(CultureInfo.CurrentCulture, "Parameter count mismatch for method '{0}': Expected three or more parameters.", methodName));
+                    }
+
+                    TcHmiApplication.Init((ITcHmiSrvExtMultiHost)arguments[0], (Context)arguments[1], (Value)arguments[2]);
+
+                    ParameterInfo[] parameterInfos = methodInfo.GetParameters();
                     int parameterCount = parameterInfos?.Length ?? 0;
 
-                    // A parameterless Init takes its host and context through TcHmiApplication
-                    // instead of through arguments, and is then invoked with null args.
-                    if (parameterCount == 0)
-                    {
-                        if (argumentCount != 2)
-                        {
-                            throw new TargetParameterCountException(string.Format(CultureInfo.CurrentCulture, "Parameter count mismatch for method '{0}': Expected 2 parameters.", methodName));
-                        }
-
-                        object host = null;
-                        object context = null;
-
-                        if (_binder == null)
-                        {
-                            host = arguments[0];
-                            context = arguments[1];
-                        }
-                        else
-                        {
-                            // Host and context are converted to this assembly's types before being
-                            // cast below.
-                            host = _binder.ChangeType(arguments[0], typeof(TcHmiSrvExtHost), null);
-                            context = _binder.ChangeType(arguments[1], typeof(Context), null);
-                        }
-
-                        lock (TcHmiApplication.SyncRoot)
-                        {
-                            TcHmiApplication.Host = (ITcHmiSrvExtHost)host;
-                            // The same host object must implement both the synchronous and the
-                            // asynchronous host interface.
-                            TcHmiApplication.AsyncHost = (ITcHmiSrvExtAsyncHost)host;
-                            TcHmiApplication.Context = (Context)context;
-                        }
-                    }
-                    else if (parameterCount == argumentCount)
+                    // A parameterless Init takes its host, context and settings through
+                    // TcHmiApplication instead of through arguments, and is then invoked with null
+                    // args.
+                    if (parameterCount == argumentCount)
                     {
                         args = arguments;
                     }
@@ -198,7 +170,7 @@ namespace TcHmiExtensionContainer.Interop.Proxy
                         Array.Copy(arguments, args, argumentCount);
                         args[argumentCount] = Directory;
                     }
-                    else
+                    else if (parameterCount != 0)
                     {
                         throw new TargetParameterCountException(string.Format(CultureInfo.CurrentCulture, "Parameter count mismatch for method '{0}': Expected {1} parameters.", methodName, parameterCount));
                     }

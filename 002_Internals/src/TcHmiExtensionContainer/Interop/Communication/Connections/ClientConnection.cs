@@ -19,7 +19,7 @@ using System.Net.WebSockets;
 
 namespace TcHmiExtensionContainer.Interop.Communication.Connections
 {
-    public sealed partial class ClientConnection : Connection<ClientResponse, uint, WebSocketClient<WebSocket>>
+    public sealed partial class ClientConnection : Connection<ClientResponse, uint, WebSocketClient<ClientWebSocket>>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private const int IncrementId = 2;
@@ -58,7 +58,7 @@ namespace TcHmiExtensionContainer.Interop.Communication.Connections
         /// Settings are required; a non-null schema string is parsed once here, and any validation
         /// mode other than None without a schema is rejected.
         /// </summary>
-        public ClientConnection(WebSocketClient<WebSocket> client, bool useInt64String, JsonSerializerSettings settings, string jsonSchema, JsonSchemaValidationModes jsonSchemaValidation, IClientJsonSerializer clientSerializer, Converter<Type, string> typeConverter, int bufferSize)
+        public ClientConnection(WebSocketClient<ClientWebSocket> client, bool useInt64String, JsonSerializerSettings settings, string jsonSchema, JsonSchemaValidationModes jsonSchemaValidation, IClientJsonSerializer clientSerializer, Converter<Type, string> typeConverter, int bufferSize)
             : base(client, ConnectionTypes.Client)
         {
             _settings = settings ?? throw new ArgumentNullException(nameof(settings));
@@ -71,7 +71,7 @@ namespace TcHmiExtensionContainer.Interop.Communication.Connections
             // as Int64; otherwise its own default handling stays in place.
             if (!useInt64String)
             {
-                _jsonSerializer.Int64ParseHandling = Int64ParseHandling.Int64;
+                _jsonSerializer.Int64ParseHandling = Int64ParseHandling.None;
             }
 
             _jsonSchema = jsonSchema is null ? null : JSchema.Parse(jsonSchema);

@@ -1,3 +1,5 @@
+using System;
+
 namespace TcHmiExtensionContainer.Interop.Communication.Data
 {
     internal struct TypedValueData

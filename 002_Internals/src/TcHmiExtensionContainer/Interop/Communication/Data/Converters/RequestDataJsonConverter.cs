@@ -1,7 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.Diagnostics;
-using TcHmiExtensionContainer.Interop.Internals.Json;
-using TcHmiExtensionContainer.Interop.Internals.Json.Newtonsoft.Converters;
-using TcHmiExtensionContainer.Interop.Internals.Json.Newtonsoft.Extensions;
+using Internals.Json;
+using Internals.Json.Newtonsoft.Converters;
+using Internals.Json.Newtonsoft.Extensions;
 using Newtonsoft.Json;
 
 namespace TcHmiExtensionContainer.Interop.Communication.Data.Converters
