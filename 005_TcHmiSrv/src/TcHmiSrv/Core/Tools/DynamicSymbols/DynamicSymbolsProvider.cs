@@ -390,11 +390,10 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols
                         case "array":
                             return ReadItem(value, element, references);
 
-                        // An integer enum has no sub-elements. It is accepted only while
-                        // gathering; a path that tries to go into it, or into any other scalar
-                        // type, throws below.
-                        case "integer":
-                            if ((references != null) && value.ContainsKey("enum"))
+                        // A scalar (such as an integer enum) has no sub-elements. It is accepted
+                        // only while gathering; a path that tries to go into it throws below.
+                        default:
+                            if (references != null)
                             {
                                 return null;
                             }
