@@ -916,15 +916,15 @@ public partial class WebSocketClient<TWebSocket> : IWebSocketClient<TWebSocket> 
                     {
                         await cancelTask.GetAwaitable();
                     }
-                    // The loop is awaited first and its continuation second. Only the
-                    // continuation's fault is reported when a continuation exists, because it
+                    // The loop is awaited first and its continuation second, without throwing. Only
+                    // the continuation's fault is reported when a continuation exists, because it
                     // already handled the loop's outcome.
                     if (_receiveDataTask is not null)
                     {
-                        await _receiveDataTask.GetAwaitable();
+                        await _receiveDataTask.ConfigureAwait(ConfigureAwaitOptions.SuppressThrowing);
                         if (_receiveDataCompletedTask is not null)
                         {
-                            await _receiveDataCompletedTask.GetAwaitable();
+                            await _receiveDataCompletedTask.ConfigureAwait(ConfigureAwaitOptions.SuppressThrowing);
                             if (_receiveDataCompletedTask.IsFaulted)
                             {
                                 HandleExceptionSilent(_receiveDataCompletedTask.Exception!);
