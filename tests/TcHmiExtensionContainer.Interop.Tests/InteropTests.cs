@@ -44,6 +44,7 @@ public sealed class InteropTests
                         {
                             "Echo" => command.WriteValue,
                             "Config" => (int)host.ReplaceConfigValue(e.Context, "y", host.GetConfigValue(e.Context, "x")),
+                            "Log" => (int)TcHmiLogger.Send(Severity.Info, "logged"),
                             _ => (int)host.Send(e.Context, new Message(e.Context, Severity.Info, "hello")),
                         };
                 }
@@ -113,7 +114,7 @@ public sealed class InteropTests
         };
         await peer.InitAsync();
 
-        var response = await RequestAsync(peer, Command("Config"), Command("Send"));
+        var response = await RequestAsync(peer, Command("Config"), Command("Send"), Command("Log"));
 
         var replace = await peer.ReceiveAsync(m => (string?)m["command"]?["method"] == "ReplaceConfigValue");
         Assert.Equal("y", (string?)replace["command"]!["arguments"]!["path"]!["value"]);
@@ -122,6 +123,7 @@ public sealed class InteropTests
         Assert.Equal("hello", (string?)send["command"]!["arguments"]!["message"]!["value"]!["name"]);
         Assert.Equal((int)ErrorValue.HMI_SUCCESS, (int)ReadValue(response, 0));
         Assert.Equal((int)ErrorValue.HMI_E_FAIL, (int)ReadValue(response, 1));
+        await peer.ReceiveAsync(m => (string?)m["command"]?["method"] == "Send" && (string?)m["command"]!["arguments"]?["message"]?["value"]?["name"] == "logged");
     }
 
     [Fact]

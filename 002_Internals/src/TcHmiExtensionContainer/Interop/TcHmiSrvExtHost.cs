@@ -34,7 +34,7 @@ namespace TcHmiExtensionContainer.Interop
     /// (Init and the calls of registered listeners). The README's wire protocol section lists the
     /// names used.
     /// </summary>
-    internal sealed class TcHmiSrvExtHost : ITcHmiSrvExtMultiHost, IDisposable
+    internal sealed class TcHmiSrvExtHost : ITcHmiSrvExtMultiHost, ITcHmiSrvExtHost, IDisposable
     {
         #region Constants
 
@@ -457,6 +457,31 @@ namespace TcHmiExtensionContainer.Interop
         private static void Wait(Task task) => task.GetAwaiter().GetResult();
 
         #endregion ITcHmiSrvExtAsyncHost
+
+        #region ITcHmiSrvExtHost
+
+        // The obsolete synchronous host, which TcHmiApplication.Host hands to TcHmiLogger; the
+        // members that it shares with ITcHmiSrvExtAsyncHost are those above.
+
+        ErrorValue ITcHmiSrvExtHost.Send(ref Context context, Message message) => Send(context, message);
+
+        ErrorValue ITcHmiSrvExtHost.Send(ref Context context, Event e) => Send(context, ref e);
+
+        ErrorValue ITcHmiSrvExtHost.Send(ref Context context, Message message, EventLifetime lifetime) => Send(context, message, lifetime);
+
+        ErrorValue ITcHmiSrvExtHost.Send(ref Context context, Event e, EventLifetime lifetime) => Send(context, ref e, lifetime);
+
+        ErrorValue ITcHmiSrvExtHost.Execute(ref Context context, CommandGroup commands) => Execute(ref context, ref commands);
+
+        ErrorValue ITcHmiSrvExtHost.Execute(ref Context context, Command command) => Execute(ref context, ref command);
+
+        void ITcHmiSrvExtHost.RegisterListener(Context context, IListener handler) => RegisterListener(context, handler);
+
+        void ITcHmiSrvExtHost.RegisterListener(Context context, IListener handler, Value settings) => RegisterListener(context, handler, settings);
+
+        ErrorValue ITcHmiSrvExtHost.SetConfigValue(Context context, string path, Value value) => ReplaceConfigValue(context, path, value);
+
+        #endregion ITcHmiSrvExtHost
 
         #region ITcHmiSrvExtAsyncDebugHost
 
