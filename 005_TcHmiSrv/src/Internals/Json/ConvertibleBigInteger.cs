@@ -98,8 +98,8 @@ namespace Internals.Json
                     {
                         return TypeCode.Byte;
                     }
-                    // The bounds are the signed maxima, so 40000 is reported as UInt32, not
-                    // UInt16.
+                    // The UInt16 and UInt32 bounds are the signed maxima, so 40000 is reported as
+                    // UInt32, not UInt16.
                     if (_value <= short.MaxValue)
                     {
                         return TypeCode.UInt16;
