@@ -13,12 +13,10 @@ namespace Newtonsoft.Json.Schema
     {
         #region Constructors
 
-        internal ValidationError(string message, string path, int lineNumber, int linePosition)
+        internal ValidationError(string message, string path)
         {
             Message = message;
             Path = path;
-            LineNumber = lineNumber;
-            LinePosition = linePosition;
         }
 
         #endregion
@@ -31,10 +29,6 @@ namespace Newtonsoft.Json.Schema
         /// The JSON path of the value that does not match, e.g. "#/commands[0].name".
         /// </summary>
         public string Path { get; }
-
-        public int LineNumber { get; }
-
-        public int LinePosition { get; }
 
         #endregion
     }
@@ -55,8 +49,6 @@ namespace Newtonsoft.Json.Schema
         public ValidationError ValidationError { get; }
 
         public string Message => ValidationError.Message;
-
-        public string Path => ValidationError.Path;
 
         #endregion
     }

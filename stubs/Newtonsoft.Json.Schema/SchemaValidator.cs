@@ -39,7 +39,7 @@ namespace Newtonsoft.Json.Schema
             {
                 string message = "JSON does not match the schema (" + error.Kind + ") at '" + error.Path + "'"
                     + (error.HasLineInfo ? ", line " + error.LineNumber + ", position " + error.LinePosition : string.Empty) + ".";
-                ValidationError validationError = new ValidationError(message, error.Path, error.LineNumber, error.LinePosition);
+                ValidationError validationError = new ValidationError(message, error.Path);
                 if (handler is null)
                 {
                     throw new JSchemaValidationException(message, null, validationError);

@@ -1,3 +1,5 @@
+// A stand-in for the server that starts and talks to the extension container (see the README,
+// "Running with the server stand-in").
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -199,6 +201,9 @@ namespace Server
                         break;
                     case "Send":
                         Console.WriteLine($"Send: {(arguments["message"] is { } message ? MessageExtensions.FromJson(message["value"]!.ToString(), true).ToJson() : EventExtensions.FromJson(arguments["e"]!["value"]!.ToString(), true).ToJson())}");
+                        break;
+                    default:
+                        error = new JObject { ["code"] = (int)ErrorValue.HMI_E_NOT_IMPLEMENTED, ["message"] = $"Not served by the stand-in: {command["method"]}" };
                         break;
                 }
             }

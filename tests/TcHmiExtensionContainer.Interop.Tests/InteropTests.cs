@@ -71,8 +71,10 @@ public sealed class InteropTests
         Peer.StartAsync(Interop, AppContext.BaseDirectory, [$"--assembly-path={Extension.Value}", "--request-timeout=10000", .. arguments]);
 
     /// <summary>A request for the RequestListener registered by Init with the given commands.</summary>
-    private static Task<JObject> RequestAsync(Peer peer, params Command[] commands) =>
-        peer.RequestAsync(4, "Listener", "OnRequest", $$$"""{"handler":{"type":"System.UInt32","value":1},"commands":{"type":"CommandGroup","value":{{{new CommandGroup(commands).ToJson(false, true)}}}}}""");
+    private static Task<JObject> RequestAsync(Peer peer, params Command[] commands) => peer.RequestAsync(4, "Listener", "OnRequest", Arguments(commands));
+
+    private static string Arguments(params Command[] commands) =>
+        $$$"""{"handler":{"type":"System.UInt32","value":1},"commands":{"type":"CommandGroup","value":{{{new CommandGroup(commands).ToJson(false, true)}}}}}""";
 
     private static Command Command(string mapping, Value? writeValue = null) => new("TestExt.Command") { Mapping = mapping, WriteValue = writeValue };
 
@@ -126,15 +128,18 @@ public sealed class InteropTests
         await peer.ReceiveAsync(m => (string?)m["command"]?["method"] == "Send" && (string?)m["command"]!["arguments"]?["message"]?["value"]?["name"] == "logged");
     }
 
-    [Fact]
-    public async Task JsonSchema_WithValidationModeReceive_RejectsAMessageThatBreaksIt()
+    [Theory]
+    [InlineData("Receive")]
+    [InlineData("Send")]
+    public async Task JsonSchema_RejectsAMessageThatBreaksIt_AndReceivingGoesOn(string mode)
     {
-        await using var peer = await StartAsync("""--json-schema={"properties":{"id":{"maximum":100}}}""", "--json-schema-validation=Receive");
+        await using var peer = await StartAsync("""--json-schema={"properties":{"id":{"maximum":100}}}""", $"--json-schema-validation={mode}");
+        await peer.InitAsync();
 
-        await peer.SendAsync(1000, "Extension", "Init");
+        await peer.SendAsync(1000, "Listener", "OnRequest", Arguments(Command("Echo", "ping")));
         var rejected = await peer.ReceiveAsync(m => m["error"] is not null && (int)m["id"]! % 2 == 1);
         Assert.NotEqual(0, (int)rejected["error"]!["code"]!);
-        Assert.Equal(0, (int)(await peer.InitAsync())["error"]!["code"]!);
+        Assert.Equal("ping", (string)ReadValue(await RequestAsync(peer, Command("Echo", "ping")), 0)!);
     }
 
     [Fact]

@@ -303,7 +303,16 @@ namespace TcHmiExtensionContainer.Interop
                 response = request.Command is null ? _connection.CreateResponse(error) : _connection.CreateResponse(request, error, removeArguments: true);
             }
 
-            await _connection.SendAsync(response).ConfigureAwait(false);
+            try
+            {
+                await _connection.SendAsync(response).ConfigureAwait(false);
+            }
+            catch (Exception exception)
+            {
+                // E.g. an answer that breaks the JSON schema under Send: the server gets an error
+                // instead, and receiving goes on.
+                ConnectionError(this, new ErrorEventArgs(exception));
+            }
         }
 
         /// <summary>

@@ -733,16 +733,9 @@ public partial class WebSocketClient<TWebSocket> : IWebSocketClient<TWebSocket> 
         finally
         {
             // All outstanding tasks are awaited, so the completion continuation never runs while a
-            // handler is still active. A fault here propagates from the loop task; a receive left
-            // canceled by this client's own token ends the loop quietly, as above.
+            // handler is still active. A fault here propagates from the loop task.
             using var whenAllTask = Task.WhenAll(tasks);
-            try
-            {
-                await whenAllTask.GetAwaitable();
-            }
-            catch (OperationCanceledException exception) when (exception.CancellationToken == _cancellationToken)
-            {
-            }
+            await whenAllTask.GetAwaitable();
         }
     }
 

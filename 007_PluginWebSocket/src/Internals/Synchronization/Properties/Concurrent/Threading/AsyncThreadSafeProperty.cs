@@ -9,17 +9,13 @@ namespace Internals.Synchronization.Properties.Concurrent.Threading;
 ///   A property whose value is read and written under an asynchronous reader/writer lock.
 /// </summary>
 [DebuggerDisplay("Value = {_value}")]
-internal class AsyncThreadSafeProperty<TValue, TProvider> : IAsyncThreadSafeProperty<TValue>, IDisposable
+internal class AsyncThreadSafeProperty<TValue, TProvider> : IAsyncThreadSafeProperty<TValue>
     where TProvider : IAsyncReaderWriterLockProvider
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     internal readonly TProvider Provider;
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    bool _isDisposed;
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     TValue _value;
-    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    readonly object _isDisposedLock = new();
 
     public AsyncThreadSafeProperty(TValue value, TProvider provider, bool onlySafeValue = false)
     {
@@ -27,8 +23,6 @@ internal class AsyncThreadSafeProperty<TValue, TProvider> : IAsyncThreadSafeProp
         Provider = provider.ThrowIfNull();
         OnlySafeValue = onlySafeValue;
     }
-
-    public void Dispose() => Dispose(true);
 
     public bool OnlySafeValue { get; }
 
@@ -50,16 +44,5 @@ internal class AsyncThreadSafeProperty<TValue, TProvider> : IAsyncThreadSafeProp
     public async Task SetSafeValueAsync(TValue value)
     {
         using (await Provider.WriteLockAsync().ConfigureAwait(false)) _value = value;
-    }
-
-    protected virtual void Dispose(bool disposing)
-    {
-        lock (_isDisposedLock)
-        {
-            if (!_isDisposed && disposing && Provider is IDisposable disposableProvider)
-                disposableProvider.Dispose();
-
-            _isDisposed = true;
-        }
     }
 }
