@@ -163,7 +163,8 @@ namespace Server
 
     /// <summary>
     /// Answers the host calls of the extension: the configuration is an in-memory Value read from
-    /// a JSON file, paths into it are <c>a::b</c>; messages sent are printed; the rest succeeds.
+    /// a JSON file, paths into it are <c>a::b</c>; messages sent are printed; other calls are
+    /// answered as not implemented.
     /// </summary>
     internal sealed class Host(Value configuration)
     {

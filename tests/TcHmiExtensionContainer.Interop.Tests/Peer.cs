@@ -20,6 +20,9 @@ public sealed class Peer : IAsyncDisposable
 {
     public static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
 
+    /// <summary>The dotnet host that runs the tests, which also runs the processes they start.</summary>
+    public static readonly string Dotnet = System.IO.Path.GetFileNameWithoutExtension(Environment.ProcessPath) == "dotnet" ? Environment.ProcessPath! : "dotnet";
+
     public const string Context = """{"session":{"id":"s","user":"u","locale":"en","endpointInfo":0,"socketId":0},"requestType":0,"domain":"TestExt","hash":0,"subscriptionId":0}""";
 
     private readonly TcpSingleWebSocketServer _server = new(WebSocketProtocol.WebSocket, "127.0.0.1");
@@ -38,8 +41,7 @@ public sealed class Peer : IAsyncDisposable
         peer._server.ClientConnected += (_, e) => connected.TrySetResult(e.Client);
         await peer._server.StartAsync();
 
-        var host = Environment.ProcessPath!;
-        var start = new ProcessStartInfo(System.IO.Path.GetFileNameWithoutExtension(host) == "dotnet" ? host : "dotnet") { WorkingDirectory = workingDirectory, RedirectStandardOutput = true, RedirectStandardError = true };
+        var start = new ProcessStartInfo(Dotnet) { WorkingDirectory = workingDirectory, RedirectStandardOutput = true, RedirectStandardError = true };
         foreach (var argument in arguments.Prepend(dll).Append($"--endpoint=ws://127.0.0.1:{peer._server.Configuration.Endpoint.Port}")) start.ArgumentList.Add(argument);
         peer._process = Process.Start(start)!;
         peer._error = peer._process.StandardError.ReadToEndAsync();

@@ -62,8 +62,7 @@ public sealed class ProgramTests : IDisposable
     private (int ExitCode, string Output, string Error) Run(params string[] arguments)
     {
         Copy(AppContext.BaseDirectory, _root);
-        var host = Environment.ProcessPath!;
-        var start = new ProcessStartInfo(Path.GetFileNameWithoutExtension(host) == "dotnet" ? host : "dotnet") { WorkingDirectory = _root, RedirectStandardOutput = true, RedirectStandardError = true };
+        var start = new ProcessStartInfo(Peer.Dotnet) { WorkingDirectory = _root, RedirectStandardOutput = true, RedirectStandardError = true };
         start.ArgumentList.Add(Path.Combine(_root, "TcHmiExtensionContainer.dll"));
         foreach (var argument in arguments) start.ArgumentList.Add(argument);
         using var process = Process.Start(start)!;

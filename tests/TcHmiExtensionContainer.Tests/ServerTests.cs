@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using TcHmiExtensionContainer.Interop.Tests;
 
 namespace TcHmiExtensionContainer.Tests;
 
@@ -15,8 +16,7 @@ public sealed class ServerTests
     {
         var configuration = Path.Combine(Directory.CreateTempSubdirectory("server").FullName, "config.json");
         File.WriteAllText(configuration, """{"counter":0}""");
-        var host = Environment.ProcessPath!;
-        var start = new ProcessStartInfo(Path.GetFileNameWithoutExtension(host) == "dotnet" ? host : "dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
+        var start = new ProcessStartInfo(Peer.Dotnet) { RedirectStandardInput = true, RedirectStandardOutput = true };
         foreach (var argument in new[] { "Server.dll", "ExampleExtension.dll", configuration }) start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, argument));
 
         using var process = Process.Start(start)!;

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
+using Internals.Coding.Casing;
 using Internals.Json.Newtonsoft.Converters;
 
 using PluginWebSocket.Clients;
@@ -337,7 +338,7 @@ namespace TcHmiExtensionContainer.Interop
             await ((IAsyncExternalCaller<string>)listener).ExternalCallAsync(command.Method, eventArgs).ConfigureAwait(false);
 
             command.UpdateArguments(eventArgsType.GetProperties()
-                .Select(property => (Name: char.ToLowerInvariant(property.Name[0]) + property.Name.Substring(1), Value: property.GetValue(eventArgs), property.PropertyType))
+                .Select(property => (Name: CaseConverter.Convert(property.Name, CodeCase.CamelCase), Value: property.GetValue(eventArgs), property.PropertyType))
                 .Where(property => property.Value is not null)
                 .ToDictionary(property => property.Name, property => ClientTypedValue.Create(property.Value, property.PropertyType, ConvertType)));
         }
