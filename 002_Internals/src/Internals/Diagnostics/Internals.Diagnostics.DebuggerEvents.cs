@@ -153,7 +153,7 @@ internal static class DebuggerEvents
 
             while (!s_cancellationTokenSource.IsCancellationRequested)
             {
-                using (var retardationTask = Interval.Retard(cancellationToken))
+                using (var retardationTask = Synchronization.Tasks.Extensions.TaskExtensions.Retard(Interval, cancellationToken))
                 {
                     var task = await retardationTask.GetAwaitable();
 

@@ -8,16 +8,16 @@ namespace Internals.Json
     /// numeric types use BigInteger's explicit casts and throw OverflowException when the value
     /// does not fit.
     /// </summary>
-    [System.Diagnostics.DebuggerDisplay("{_value}")]
+    [global::System.Diagnostics.DebuggerDisplay("{_value}")]
     internal readonly struct ConvertibleBigInteger : IConvertible
     {
-        [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+        [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
         private static readonly BigInteger s_minValue = new BigInteger(decimal.MinValue);
 
-        [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+        [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
         private static readonly BigInteger s_maxValue = new BigInteger(decimal.MaxValue);
 
-        [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+        [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
         private readonly BigInteger _value;
 
         public ConvertibleBigInteger(BigInteger value)

@@ -279,8 +279,8 @@ namespace Internals.Json.Newtonsoft.Converters
     protected static bool TryParseDateTime(string value, out DateTime result) 
       => DateTime.TryParse(
         value, 
-        System.Globalization.CultureInfo.InvariantCulture, 
-        System.Globalization.DateTimeStyles.RoundtripKind, 
+        global::System.Globalization.CultureInfo.InvariantCulture, 
+        global::System.Globalization.DateTimeStyles.RoundtripKind, 
         out result);
 
     /// <summary>

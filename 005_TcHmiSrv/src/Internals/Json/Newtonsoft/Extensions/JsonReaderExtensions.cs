@@ -46,7 +46,7 @@ namespace Internals.Json.Newtonsoft.Extensions
         {
             // Expects an ISO 8601 duration string such as "PT1H30M"; other text throws
             // FormatException.
-            return System.Xml.XmlConvert.ToTimeSpan(reader.GetString());
+            return global::System.Xml.XmlConvert.ToTimeSpan(reader.GetString());
         }
 
         public static bool GetBoolean(this JsonReader reader)

@@ -158,7 +158,7 @@ namespace Internals.Json.Newtonsoft.Extensions
                     switch (tcHmiJsonSerializer.DurationFormatHandling)
                     {
                         case DurationFormatHandling.IsoDurationFormat:
-                            writer.WriteValue(System.Xml.XmlConvert.ToString(value));
+                            writer.WriteValue(global::System.Xml.XmlConvert.ToString(value));
                             break;
                         case DurationFormatHandling.MicrosoftDurationFormat:
                             // With no format string the default "c" form is used, e.g. "01:30:00";
@@ -175,7 +175,7 @@ namespace Internals.Json.Newtonsoft.Extensions
                     }
                     break;
                 default:
-                     writer.WriteValue(System.Xml.XmlConvert.ToString(value));
+                     writer.WriteValue(global::System.Xml.XmlConvert.ToString(value));
                     break;
             }
         }

@@ -1,6 +1,4 @@
-using Internals.Validation.Base;
 using JetBrains.Annotations;
-using ManagedNative.CallingConventions;
 using System;
 using System.Text.Json;
 
