@@ -64,12 +64,23 @@ namespace Server
 
             var id = 0u;
             var init = await connection.RequestAsync(id += 2, context, "Extension", "Init", null);
-            Console.WriteLine($"Init: {(ErrorValue)(int)init["command"]!["returnValue"]!["value"]!}");
+            Console.WriteLine($"Init: {Error(init) ?? ((ErrorValue)(int)init["command"]!["returnValue"]!["value"]!).ToString()}");
 
             for (string? line; (line = Console.ReadLine()) is not null;)
             {
                 var parts = line.Split(' ', 2);
-                var command = new Command($"{domain}.{parts[0]}") { Mapping = parts[0], WriteValue = parts.Length > 1 ? ValueJson.FromJson(parts[1]) : null };
+                Value? writeValue;
+                try
+                {
+                    writeValue = parts.Length > 1 ? ValueJson.FromJson(parts[1]) : null;
+                }
+                catch (Exception exception)
+                {
+                    Console.WriteLine($"{parts[0]}: error {exception.Message}");
+                    continue;
+                }
+
+                var command = new Command($"{domain}.{parts[0]}") { Mapping = parts[0], WriteValue = writeValue };
                 Console.WriteLine($"{parts[0]}: {Reply(await connection.CallListenerAsync(id += 2, context, ListenerType.Request, "OnRequest", ("commands", "CommandGroup", new CommandGroup(new[] { command }).ToJson(false, true))))}");
             }
 
@@ -81,6 +92,11 @@ namespace Server
         }
 
         /// <summary>
+        /// The answer's error, if its code is not 0: the code and the message.
+        /// </summary>
+        private static string? Error(JObject response) => (int?)response["error"]?["code"] is int code && code != 0 ? $"error {code} {response["error"]!["message"]}" : null;
+
+        /// <summary>
         /// The command's read value, or its error: the extension's result and result string.
         /// </summary>
         private static string Reply(JObject? response)
@@ -88,8 +104,8 @@ namespace Server
             if (response is null)
                 return "no listener";
 
-            if ((int?)response["error"]?["code"] is int code && code != 0)
-                return $"error {code} {response["error"]!["message"]}";
+            if (Error(response) is { } error)
+                return error;
 
             var command = CommandGroupExtensions.FromJson(response["command"]!["arguments"]!["commands"]!["value"]!.ToString(), true).Single();
             return command.ExtensionResult != 0 || command.Result != ErrorValue.HMI_SUCCESS
@@ -213,7 +229,8 @@ namespace Server
                 error = new JObject { ["code"] = (int)ErrorValue.HMI_E_INVALID_PATH, ["message"] = exception.Message };
             }
 
-            return new JObject { ["id"] = request["id"], ["context"] = request["context"], ["command"] = command, ["error"] = error };
+            // The request's id and its context, if it has one.
+            return new JObject(request) { ["command"] = command, ["error"] = error };
         }
 
         /// <summary>

@@ -13,7 +13,8 @@ namespace TcHmiExtensionContainer.Interop.Tests;
 /// <summary>
 /// Runs the Interop's Main as its own process against a <see cref="Peer"/> with an extension
 /// compiled for the tests: Init reports what TcHmiApplication holds, a RequestListener answers
-/// "Echo", "Config" (reads x, replaces y) and "Send" (sends a message), Dispose reports itself.
+/// "Echo", "Config" (reads x, replaces y), "Timeout" (sets the remote request timeout) and "Send"
+/// (sends a message), an EventLocalizationListener is registered, Dispose reports itself.
 /// </summary>
 public sealed class InteropTests
 {
@@ -30,10 +31,12 @@ public sealed class InteropTests
             public class TestExt : IServerExtension, IDisposable
             {
                 private readonly RequestListener _listener = new RequestListener();
+                private readonly EventLocalizationListener _localization = new EventLocalizationListener();
                 public ErrorValue Init()
                 {
-                    Console.WriteLine($"Init {TcHmiApplication.AsyncHost is not null} {TcHmiApplication.Context.Domain} {TcHmiApplication.Settings.ToJson()}");
+                    Console.WriteLine($"Init {TcHmiApplication.AsyncHost is not null} {TcHmiApplication.Context.Domain} {TcHmiApplication.Settings.ToJson()} {TcHmiApplication.Path}");
                     _listener.OnRequest += OnRequest;
+                    _localization.OnRequest += (sender, e) => { };
                     return ErrorValue.HMI_SUCCESS;
                 }
                 private void OnRequest(object sender, OnRequestEventArgs e)
@@ -45,6 +48,7 @@ public sealed class InteropTests
                             "Echo" => command.WriteValue,
                             "Config" => (int)host.ReplaceConfigValue(e.Context, "y", host.GetConfigValue(e.Context, "x")),
                             "Log" => (int)TcHmiLogger.Send(Severity.Info, "logged"),
+                            "Timeout" => (TcHmiApplication.AsyncTimeoutHost.RemoteRequestTimeoutInterval = TimeSpan.FromSeconds(2.5)).TotalSeconds,
                             _ => (int)host.Send(e.Context, new Message(e.Context, Severity.Info, "hello")),
                         };
                 }
@@ -126,6 +130,35 @@ public sealed class InteropTests
         Assert.Equal((int)ErrorValue.HMI_SUCCESS, (int)ReadValue(response, 0));
         Assert.Equal((int)ErrorValue.HMI_E_FAIL, (int)ReadValue(response, 1));
         await peer.ReceiveAsync(m => (string?)m["command"]?["method"] == "Send" && (string?)m["command"]!["arguments"]?["message"]?["value"]?["name"] == "logged");
+    }
+
+    [Fact]
+    public async Task Localization_AnswersAnInterfaceTypedPropertyUnderItsValuesType()
+    {
+        await using var peer = await StartAsync();
+        await peer.InitAsync();
+
+        var response = await peer.RequestAsync(4, "Listener", "OnRequest", $$$"""{"handler":{"type":"System.UInt32","value":2},"locale":{"type":"System.String","value":"en"},"localizable":{"type":"Message","value":{{{new Message(new Context(), Severity.Info, "m").ToJson(false, true)}}}}}""");
+
+        Assert.Equal("Message", (string?)response["command"]!["arguments"]!["localizable"]!["type"]);
+    }
+
+    [Fact]
+    public async Task SetRemoteRequestTimeout_WritesTheTimeSpanSoItsAnswerCanBeRead()
+    {
+        await using var peer = await StartAsync();
+        await peer.InitAsync();
+
+        Assert.Equal(2.5, (double)ReadValue(await RequestAsync(peer, Command("Timeout")), 0));
+    }
+
+    [Fact]
+    public async Task Raw_LoadsTheExtensionFromItsBytesWithItsPath()
+    {
+        await using var peer = await StartAsync("--raw");
+        await peer.InitAsync();
+
+        Assert.Contains(Path.GetDirectoryName(Extension.Value)!, (await peer.CloseAsync()).Output);
     }
 
     [Theory]

@@ -37,6 +37,17 @@ public class HttpTests
     }
 
     [Fact]
+    public void GZipDownload_EndsWithTheLastBlockAndTrailer()
+    {
+        var content = Encoding.ASCII.GetBytes("download data");
+        using var factory = new ChunkedHttpResponseMessageFactory(new MemoryStream(content), Compressor.GZip);
+        var output = new MemoryStream();
+
+        ICSharpCode.SharpZipLib.GZip.GZip.Decompress(new MemoryStream(factory.Read().Body.ToArray()), output, false);
+        Assert.Equal(content, output.ToArray());
+    }
+
+    [Fact]
     public void GZipChunkedUpload_WritesTheUncompressedFile()
     {
         var directory = Directory.CreateTempSubdirectory().FullName;

@@ -340,7 +340,7 @@ namespace TcHmiExtensionContainer.Interop
             command.UpdateArguments(eventArgsType.GetProperties()
                 .Select(property => (Name: CaseConverter.Convert(property.Name, CodeCase.CamelCase), Value: property.GetValue(eventArgs), property.PropertyType))
                 .Where(property => property.Value is not null)
-                .ToDictionary(property => property.Name, property => ClientTypedValue.Create(property.Value, property.PropertyType, ConvertType)));
+                .ToDictionary(property => property.Name, property => ClientTypedValue.Create(property.Value, property.PropertyType.IsInterface ? property.Value.GetType() : property.PropertyType, ConvertType)));
         }
 
         /// <summary>

@@ -62,11 +62,11 @@ namespace TcHmiExtensionContainer.Interop.Proxy
 
         protected ServerExtensionProxy(string path, bool raw, Func<Assembly, Binder> binder, int timeoutMilliseconds = -1)
         {
-            // A raw load reads the bytes so the file is not locked, but the resulting assembly
-            // then has an empty Location.
+            // A raw load reads the bytes so the file is not locked; the resulting assembly then has
+            // an empty Location, so the location is taken from the path.
             Assembly assembly = raw ? Assembly.Load(File.ReadAllBytes(path)) : Assembly.LoadFrom(path);
 
-            _location = assembly.Location;
+            _location = raw ? Path.GetFullPath(path) : assembly.Location;
             TcHmiApplication.Path = Directory;
 
             ServerExtensionTypeAttribute attribute = assembly.GetCustomAttribute<ServerExtensionTypeAttribute>();

@@ -167,7 +167,9 @@ namespace TcHmiExtensionContainer.Interop.Communication.Json
                         // Any other name is resolved to a type; an unresolvable name throws from
                         // Type.GetType.
                         var type = LoadType(typeName);
-                        if (_converters.TryGetValue(type, out var converter))
+                        if (type == typeof(TimeSpan))
+                            writer.Write((TimeSpan)obj, serializer);
+                        else if (_converters.TryGetValue(type, out var converter))
                             converter.WriteJson(writer, obj, serializer);
                         else
                             serializer.Serialize(writer, obj);

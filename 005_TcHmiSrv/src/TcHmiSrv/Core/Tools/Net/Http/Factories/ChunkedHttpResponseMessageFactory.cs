@@ -335,6 +335,9 @@ namespace TcHmiSrv.Core.Tools.Net.Http.Factories
             private bool _isDisposed;
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            private bool _isFinished;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             private readonly object _isDisposedLock = new object();
 
             public CompressedStream(Stream inputStream, ICompressor compressor, bool leaveOpen)
@@ -348,7 +351,7 @@ namespace TcHmiSrv.Core.Tools.Net.Http.Factories
 
                 compressor.ThrowIfNull(nameof(compressor));
 
-                _compressionStream = compressor.CreateCompressionStream(_compressedStream, CompressionMode.Compress, false) ?? throw new InvalidOperationException("Compression stream cannot be null.");
+                _compressionStream = compressor.CreateCompressionStream(_compressedStream, CompressionMode.Compress, true) ?? throw new InvalidOperationException("Compression stream cannot be null.");
                 _leaveOpen = leaveOpen;
             }
 
@@ -368,19 +371,28 @@ namespace TcHmiSrv.Core.Tools.Net.Http.Factories
 
             /// <summary>
             /// Reads up to 80 KB of input and compresses it into the cleared buffer, returning
-            /// false once the input is exhausted.
+            /// false once the input is exhausted and the compression finished.
             /// </summary>
             private bool Compress()
             {
                 var bytesRead = _inputStream.Read(_buffer, 0, _buffer.Length);
 
-                if (bytesRead > 0)
+                if (bytesRead > 0 || !_isFinished)
                 {
                     _compressedStream.SetLength(0);
                     _compressionStream.Write(_buffer, 0, bytesRead);
                     // Flushing pushes the compressed bytes of this block into the buffer so they
-                    // can be read right away instead of held back.
-                    _compressionStream.Flush();
+                    // can be read right away instead of held back; at the end of the input,
+                    // disposing writes the last block and the trailer.
+                    if (_isFinished = bytesRead == 0)
+                    {
+                        _compressionStream.Dispose();
+                    }
+                    else
+                    {
+                        _compressionStream.Flush();
+                    }
+
                     _compressedStream.Position = 0;
                     return true;
                 }
