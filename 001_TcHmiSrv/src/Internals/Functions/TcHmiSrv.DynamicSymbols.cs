@@ -194,7 +194,7 @@ namespace TcHmiSrv.DynamicSymbols
 
         public override bool Equals(object obj)
         {
-            return this == (Definition)obj;
+            return obj is Definition other && this == other;
         }
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace TcHmiSrv.DynamicSymbols
 
         public override bool Equals(object obj)
         {
-            return this == (Symbol)obj;
+            return obj is Symbol symbol ? this == symbol : base.Equals(obj);
         }
 
         /// <summary>
