@@ -1031,7 +1031,11 @@ namespace TcHmiSrv.DynamicSymbols
                         // value.
                         if (string.IsNullOrEmpty(defaultValue))
                         {
-                            defaultValue = (string)valueConstants[0];
+                            foreach (KeyValuePair<string, int> keyValuePair in intConstants)
+                            {
+                                defaultValue = keyValuePair.Key;
+                                break;
+                            }
                         }
                         else
                         {
