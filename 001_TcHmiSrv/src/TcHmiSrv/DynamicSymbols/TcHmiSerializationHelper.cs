@@ -44,7 +44,7 @@ namespace TcHmiSrv.DynamicSymbols
                 // ("Sym", null).
                 if (j == 0) {
                     return new Tuple<string, string>(path.Substring(1, k - 1),
-                        containsSeparator ? path.Substring(k + Separator.Length + 1) : null);
+                        path.IndexOf(Separator, k + 1, StringComparison.InvariantCulture) >= 0 ? path.Substring(k + Separator.Length + 1) : null);
                 }
                 else {
                     // "Sym[0]::Ctx" gives ("Sym", "[0]::Ctx"); the index stays in the context
