@@ -143,15 +143,17 @@ internal static class DebuggerEvents
     private static async Task CheckDebuggerStatusAsync()
     {
         // Not cancelled yet?
-        if (!s_cancellationTokenSource!.IsCancellationRequested)
+        var cancellationTokenSource = s_cancellationTokenSource!;
+
+        if (!cancellationTokenSource.IsCancellationRequested)
         {
             // Was attached before?
             var wasAttached = Debugger.IsAttached;
 
             // Get cancellation token once
-            var cancellationToken = s_cancellationTokenSource.Token;
+            var cancellationToken = cancellationTokenSource.Token;
 
-            while (!s_cancellationTokenSource.IsCancellationRequested)
+            while (!cancellationTokenSource.IsCancellationRequested)
             {
                 using (var retardationTask = Synchronization.Tasks.Extensions.TaskExtensions.Retard(Interval, cancellationToken))
                 {
@@ -170,7 +172,13 @@ internal static class DebuggerEvents
                 if (wasAttached ^ isAttached)
                 {
                     // Invoke
-                    Invoke(isAttached ? DebuggerAttachedCore : DebuggerDetachedCore);
+                    lock (s_debuggerLock)
+                    {
+                        if (!cancellationTokenSource.IsCancellationRequested)
+                        {
+                            Invoke(isAttached ? DebuggerAttachedCore : DebuggerDetachedCore);
+                        }
+                    }
                 }
 
                 // Store
@@ -193,12 +201,10 @@ internal static class DebuggerEvents
 
     private static void SubscriberAdded()
     {
-        // Only the first subscriber across both events starts polling. Waiting first lets a
-        // cancelled earlier run end before its source is replaced.
+        // Only the first subscriber across both events starts polling. Each run keeps its own
+        // source, so a cancelled earlier run ends on its own after its source is replaced.
         if (SubscriberCount() is 1)
         {
-            WaitForCheckDebuggerStatusCompletion();
-
             lock (s_cancellationLock)
             {
                 s_cancellationTokenSource = new();
