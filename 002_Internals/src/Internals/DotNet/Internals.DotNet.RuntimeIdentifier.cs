@@ -606,9 +606,8 @@ internal sealed class RuntimeIdentifier : IEquatable<string>, IEquatable<Runtime
         }
 
         /// <summary>
-        /// Returns Equal only when both match the reference and Greater when only y matches. In
-        /// every other case it returns Less, including when neither matches, so two mismatches
-        /// never tie.
+        /// Returns Equal when both or neither match the reference, Greater when only y matches and
+        /// Less when only x matches.
         /// </summary>
         private static int Compare<T>(T current, T x, T y, IEqualityComparer<T> comparer)
         {
@@ -630,6 +629,8 @@ internal sealed class RuntimeIdentifier : IEquatable<string>, IEquatable<Runtime
                 {
                     return Greater;
                 }
+
+                return Equal;
             }
 
             return Less;
