@@ -116,7 +116,15 @@ internal sealed class TargetFrameworkMoniker
                 {
                     // A prefix match followed by text that is not a version stops the search, so
                     // "net" is not tried after a failed "netcoreapp".
-                    if (!Version.TryParse(input.AsSpan(name.Length), out var version))
+                    var suffix = input.Substring(name.Length);
+
+                    // .NET Framework versions may be written without dots, e.g. "net472" is 4.7.2.
+                    if (item.Value is TargetFramework.NetFramework && suffix.IndexOf('.') < 0)
+                    {
+                        suffix = string.Join(".", suffix.ToCharArray());
+                    }
+
+                    if (!Version.TryParse(suffix, out var version))
                     {
                         break;
                     }
