@@ -155,7 +155,7 @@ internal abstract class DirectJsonConverter<TRead, TWrite> : JsonConverter<TRead
         {
             try
             {
-                return this.DeserializeTimeSpan(ref existingValue, propertyName, XmlConvert.ToTimeSpan(value));
+                if (this.DeserializeTimeSpan(ref existingValue, propertyName, XmlConvert.ToTimeSpan(value))) return true;
             }
             catch (FormatException) { }
         }
