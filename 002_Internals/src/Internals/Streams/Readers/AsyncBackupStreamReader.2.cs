@@ -100,14 +100,14 @@ namespace Internals.Streams.Readers {
                         if ( _streamWriter != null ) {
                             if ( _maxBackups > 0 ) {
                                 var count = _names.Count;
-                                // Once the backup list is full, names are walked newest first: the
-                                // newest backup is deleted and each older name moves into the slot
-                                // of the one after it.
+                                // Once the backup list is full, backups are walked oldest first: the
+                                // oldest backup is deleted and each newer name moves into the slot
+                                // of the one before it, the live name last.
                                 if ( count > _maxBackups ) {
                                     _streamWriter.Dispose();
                                     var reset = new FirstResetProperty();
                                     T backup = default;
-                                    foreach ( var name in _names.Reverse() ) {
+                                    foreach ( var name in _names.Skip( 1 ).Concat( _names.Take( 1 ) ) ) {
                                         if ( reset ) {
                                             DeleteBackup( name );
                                         } else {
