@@ -16,7 +16,7 @@ namespace Internals.Synchronization.Properties.Concurrent
         }
 
         public ConcurrentAutoResetProperty(T defaultValue) :
-            base(defaultValue, defaultValue)
+            base(defaultValue)
         {
         }
 
