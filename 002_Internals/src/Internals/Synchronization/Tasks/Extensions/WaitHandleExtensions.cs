@@ -21,21 +21,18 @@ namespace Internals.Synchronization.Tasks.Extensions
             var completionSource = (TaskCompletionSource<bool>)state;
             var result = !timedOut;
 
-            // Fails when the source is already complete, for example after it was canceled first.
-            if (!completionSource.TrySetResult(result))
-            {
-                throw new InvalidOperationException($"Cannot set the result of the {completionSource.GetType()} to '{result}'.");
-            }
+            // Does nothing when the source is already complete, for example after it was canceled
+            // first.
+            completionSource.TrySetResult(result);
         }
 
         private static void SetCanceled(object state)
         {
             var completionSource = (TaskCompletionSource<bool>)state;
 
-            if (!completionSource.TrySetCanceled())
-            {
-                throw new InvalidOperationException($"Cannot set the {completionSource.GetType()} to canceled state'.");
-            }
+            // Does nothing when the source is already complete, for example after the handle was
+            // signaled first.
+            completionSource.TrySetCanceled();
         }
 
         /// <summary>
