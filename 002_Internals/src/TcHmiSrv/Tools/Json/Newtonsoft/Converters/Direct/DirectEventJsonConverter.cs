@@ -220,6 +220,7 @@ namespace TcHmiSrv.Tools.Json.Newtonsoft.Converters.Direct
                     if (validator is DirectEventJsonValidator directValidator)
                     {
                         directValidator.HasPayload = true;
+                        validator = directValidator;
                     }
 
                     break;
@@ -278,6 +279,7 @@ namespace TcHmiSrv.Tools.Json.Newtonsoft.Converters.Direct
                     if (validator is DirectEventJsonValidator directValidator)
                     {
                         directValidator.HasPayloadType = true;
+                        validator = directValidator;
                     }
 
                     break;
