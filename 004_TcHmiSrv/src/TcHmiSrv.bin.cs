@@ -159,8 +159,9 @@ namespace TcHmiSrv {
           return false;
 
         // Compares flags and byte content, not native identity.
+        byte[] currentData = current.Data, otherData = other.Data;
         return current.Empty == other.Empty && current.Valid == other.Valid &&
-          current.Data.SequenceEqual(other.Data);
+          (currentData == null || otherData == null ? currentData == otherData : currentData.SequenceEqual(otherData));
       }
 
       public static bool operator !=(Binary current, Binary other)
