@@ -64,6 +64,10 @@ namespace TcHmiSrv
 
         public object MarshalNativeToManaged(IntPtr pNativeData)
         {
+            if (pNativeData == IntPtr.Zero)
+            {
+                return null;
+            }
             unsafe
             {
                 // pNativeData must point to a zero-terminated buffer; the scan stops at the first
