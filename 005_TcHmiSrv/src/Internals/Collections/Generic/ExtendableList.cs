@@ -10,7 +10,7 @@ namespace Internals.Collections.Generic
     /// A list that can be extended without allocating another copy.
     /// </summary>
     [DebuggerDisplay("Count = {" + nameof(Count) + "}")]
-    internal sealed class ExtendableList<T> : List<T>, IEnumerable
+    internal sealed class ExtendableList<T> : List<T>, IList<T>, IEnumerable
     {
         /// <summary>
         /// Initial values are read only and counted once; if the source sequence changes later,
