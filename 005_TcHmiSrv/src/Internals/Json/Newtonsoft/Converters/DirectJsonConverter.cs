@@ -974,8 +974,15 @@ namespace Internals.Json.Newtonsoft.Converters
             exception);
         }
 
-        // Move to the next token in the JSON sequence and assert that we read what we expected
-        var read = reader.Read();
+        // Move to the next token in the JSON sequence unless a single top-level value has been
+        // handled, and assert that we read what we expected
+        var read = (startTokenType == JsonToken.None && readToken != JsonToken.None) || reader.Read();
+
+        // Check if the reader holds no JSON tokens at all
+        if (!read && readToken == JsonToken.None)
+        {
+          throw new JsonDeserializationException("Deserializing JSON failed because of missing JSON data.", reader);
+        }
 
         // Check if we failed to read
         if (!read && startTokenType != JsonToken.None)
