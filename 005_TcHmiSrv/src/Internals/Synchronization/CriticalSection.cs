@@ -74,6 +74,8 @@ namespace Internals.Synchronization
         private bool _isDisposed;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private readonly object _isDisposedLock = new object();
+        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+        private readonly object _countLock = new object();
 
         #endregion
 
@@ -90,6 +92,7 @@ namespace Internals.Synchronization
         private void Enter()
         {
             lock (_isDisposedLock)
+            lock (_countLock)
             {
                 // Only the 0→1 transition resets the event. Nested or concurrent scopes just raise
                 // the count.
@@ -104,9 +107,12 @@ namespace Internals.Synchronization
         {
             // Only the last exit signals. With two scopes the count goes 1, 2, 1, 0, and the event
             // is set only at 0.
-            if (Interlocked.Decrement(ref _count) == 0)
+            lock (_countLock)
             {
-                _unlockedEvent.Set();
+                if (Interlocked.Decrement(ref _count) == 0)
+                {
+                    _unlockedEvent.Set();
+                }
             }
         }
 
