@@ -7,7 +7,7 @@ namespace System.Runtime.CompilerServices
     /// This class should not be used by developers in source code.
     /// </summary>
     [global::System.AttributeUsage(global::System.AttributeTargets.Class | global::System.AttributeTargets.Event | global::System.AttributeTargets.Field | global::System.AttributeTargets.GenericParameter | global::System.AttributeTargets.Parameter | global::System.AttributeTargets.Property | global::System.AttributeTargets.ReturnValue, AllowMultiple = false, Inherited = false)]
-    internal sealed class NullableAttribute : global::System.Attribute
+    internal sealed partial class NullableAttribute : global::System.Attribute
     {
         /// <summary>
         /// One flag per type position in metadata order; a single element applies to every
