@@ -251,9 +251,12 @@ namespace TcHmiSrv.Core
 
         public void AddRange(IEnumerable<Command> commands)
         {
-            // Does nothing when the backing list is not a List<Command>.
+            // Adds the commands one by one when the backing list is not a List<Command>.
             if (_commands is List<Command> commandList)
                 commandList.AddRange(commands);
+            else
+                foreach (var command in commands)
+                    _commands.Add(command);
         }
 
         public void RemoveRange(int index, int count)
