@@ -182,8 +182,8 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols
                 #region Methods
 
                 /// <summary>
-                /// For a map-like schema with "additionalProperties", any key resolves to that
-                /// schema, so the element name is not looked up here.
+                /// For a map-like schema with "additionalProperties", any key not named in
+                /// "properties" resolves to that schema.
                 /// </summary>
                 protected override Value ReadProperty(Value value, string element, ICollection<string> references)
                 {
@@ -192,7 +192,8 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols
                         return base.ReadProperty(value.ToValue(), element, references);
                     }
 
-                    if (value.TryGetValue("additionalProperties", out var property))
+                    if (value.TryGetValue("additionalProperties", out var property) &&
+                        !(value.TryGetValue("properties", out var properties) && properties.ContainsKey(element)))
                     {
                         return new ElementValue(property);
                     }
@@ -358,9 +359,14 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols
 
                     if (_internalDefinitions.TryGetValue(referenceName, out var definition))
                     {
-                        // Each name is listed once, even if several places refer to it.
-                        if ((references != null) && !references.Contains(referenceName))
+                        // Each name is listed and walked once, even if several places refer to it.
+                        if (references != null)
                         {
+                            if (references.Contains(referenceName))
+                            {
+                                return null;
+                            }
+
                             references.Add(referenceName);
                         }
 
@@ -812,6 +818,17 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols
             }
         }
 
+        private void ThrowIfDefinitionsConflict(Symbol symbol)
+        {
+            foreach (var pair in symbol.Definitions)
+            {
+                if (_internalDefinitions.TryGetValue(pair.Key, out var internalDefinition))
+                {
+                    DefinitionMismatchException.ThrowIfNotEqual("The specified new symbol contains a definition (first) with the same key as an existing definition (second) but a different value.", pair.Key, pair.Value, internalDefinition);
+                }
+            }
+        }
+
         /// <summary>
         /// Every definition of a symbol being removed must still be held and must match. The entry
         /// goes away only when its last user is removed.
@@ -1257,6 +1274,8 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols
 
             lock (_symbolsDefinitionsLock)
             {
+                ThrowIfDefinitionsConflict(value);
+
                 // ReSharper disable once ExceptionNotDocumented
                 var newSymbol = _symbols.AddOrUpdate(key, value, helper.Update);
 
@@ -1315,6 +1334,11 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols
 
             lock (_symbolsDefinitionsLock)
             {
+                if (!_symbols.ContainsKey(key))
+                {
+                    ThrowIfDefinitionsConflict(value);
+                }
+
                 if (!_symbols.TryAdd(key, value))
                 {
                     throw new ArgumentException("An item with the same key has already been added. Key: " + key, nameof(key));
