@@ -105,9 +105,9 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols.Providers
             AddProperty(properties, PropertyNameSymbolOptions, generator.Generate(typeof(Value       )), null);
             AddProperty(properties, PropertyNamePaging, generator.Generate(typeof(Value       )), null);
             AddProperty(properties, PropertyNameCustomerData, generator.Generate(typeof(string    )), null);
-            // Only processedStart is optional here; processedEnd below is required.
+            // Both processedStart and processedEnd are optional here.
             AddProperty(properties, PropertyNameProcessedStart, generator.Generate(typeof(DateTime    )), null);
-            AddProperty(properties, PropertyNameProcessedEnd, generator.Generate(typeof(DateTime    )), required);
+            AddProperty(properties, PropertyNameProcessedEnd, generator.Generate(typeof(DateTime    )), null);
             AddProperty(properties, PropertyNamePath, generator.Generate(typeof(string    )), required);
             AddProperty(properties, PropertyNameSymbolName, generator.Generate(typeof(string    )), required);
             // Flags use the InternalCommandOption enum schema, while options above use
