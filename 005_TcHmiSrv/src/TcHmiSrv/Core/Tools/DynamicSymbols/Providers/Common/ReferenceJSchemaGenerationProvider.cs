@@ -65,7 +65,7 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols.Providers.Common
                     var realType = Type.GetType(idString);
                     // If Type.GetType cannot resolve the ID, the original ID string is kept
                     // unchanged.
-                    result.Id = CreateUri(null == realType ? idString : GenerateReference(realType, generator));
+                    result.Id = CreateUri(null == realType ? idString : GenerateReference(objectType, generator));
 
                     // NOTE: Items should really be a JSchema instance (which could hold an Id). However,
                     //       this is not the case and just some internally strange converter is used to
