@@ -126,14 +126,14 @@ namespace TcHmiSrv.Core.Tools.DynamicSymbols
         /// <returns>A hash code for this instance, suitable for use in hashing algorithms and data structures like a hash table.</returns>
         public override int GetHashCode()
         {
-            // The hash starts from the schema hash, and a non-null value adds its own hash on top.
+            // The hash starts from the schema hash, and a non-null value adds its comparer hash on top.
             // A null value contributes nothing.
             int hashCode = base.GetHashCode();
             Value value = Value;
 
             if (value != null)
             {
-                hashCode += value.GetHashCode();
+                hashCode += _valueComparer.GetHashCode(value);
             }
 
             return hashCode;
