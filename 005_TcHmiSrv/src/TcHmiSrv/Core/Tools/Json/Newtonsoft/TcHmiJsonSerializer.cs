@@ -696,7 +696,10 @@ namespace TcHmiSrv.Core.Tools.Json.Newtonsoft
 
             using (StringReader sr = new StringReader(value))
             using (global::Newtonsoft.Json.JsonTextReader jr = new global::Newtonsoft.Json.JsonTextReader(sr))
+            {
+                jr.Read();
                 return converter.ReadJson(jr, typeof(T), default!, false, serializer);
+            }
         }
 
         /// <summary>
