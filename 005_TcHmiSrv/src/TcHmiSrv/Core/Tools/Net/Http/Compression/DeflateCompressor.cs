@@ -30,10 +30,10 @@ internal sealed class DeflateCompressor : Compressor {
 		}
 		// Use built-in classes when available.
 		if (mode != CompressionMode.Compress) {
-			return new DeflateStream(stream, mode, leaveOpen);
+			return new ZLibStream(stream, mode, leaveOpen);
 		}
 		// Fastest trades ratio for speed, matching level 1 used with SharpZipLib for gzip.
-		return new DeflateStream(stream, CompressionLevel.Fastest, leaveOpen);
+		return new ZLibStream(stream, CompressionLevel.Fastest, leaveOpen);
 	}
 
 }
