@@ -70,7 +70,7 @@ namespace TcHmiSrv.Core.Tools.Net.Http
 
 			// Collects every value per header name in the order met; repeated names are merged
 			// rather than overwritten.
-			var collection = new Dictionary<string, IEnumerable<string>>();
+			var collection = new Dictionary<string, IEnumerable<string>>(StringComparer.OrdinalIgnoreCase);
 
 			foreach (var requestHeader in requestHeaders)
 			{
