@@ -179,6 +179,12 @@ namespace TcHmiSrv.Core.Tools.Net.Http
 			{
 				var resultType = result.Type;
 
+				// A vector property set to null or an empty string counts as not set.
+				if (typeof(T) == typeof(IEnumerable<Value>) && (resultType == ValueType.Null || (resultType == ValueType.String && string.IsNullOrEmpty((string)result))))
+				{
+					return default;
+				}
+
 				// A type check from s_expectedTypes runs before the converter, so a mismatch is
 				// reported with the property name.
 				if (s_expectedTypes.TryGetValue(typeof(T), out ValueType expectedResultType))
