@@ -44,14 +44,15 @@ namespace TcHmiSrv.Core.Tools.Net.Http.Managers
         {
             baseDirectory.ThrowIfNullOrEmpty(nameof(baseDirectory));
 
-            // Trailing separators are trimmed before normalising, so "C:\Data\" and "C:\Data" give
-            // the same base directory and the prefix built below never ends in a doubled
-            // separator.
-            BaseDirectory = Path.GetFullPath(baseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            // Trailing separators are trimmed after normalising (a root such as "C:\" is kept), so
+            // "C:\Data\" and "C:\Data" give the same base directory and the prefix built below
+            // never ends in a doubled separator.
+            var fullBaseDirectory = Path.GetFullPath(baseDirectory);
+            BaseDirectory = fullBaseDirectory.Length > Path.GetPathRoot(fullBaseDirectory).Length ? fullBaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) : fullBaseDirectory;
             // The trailing separator keeps a sibling folder such as "C:\DataX" from passing the
             // prefix check in CreatePath, and it lets CreateLocation strip the base without
             // leaving a leading separator.
-            _baseDirectoryWithTrailingDirectorySeparator = $"{BaseDirectory}{Path.DirectorySeparatorChar}";
+            _baseDirectoryWithTrailingDirectorySeparator = BaseDirectory.EndsWith(Path.DirectorySeparatorChar) ? BaseDirectory : $"{BaseDirectory}{Path.DirectorySeparatorChar}";
         }
 
         /// <summary>
