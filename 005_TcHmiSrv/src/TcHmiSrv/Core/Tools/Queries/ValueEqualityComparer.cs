@@ -223,9 +223,15 @@ namespace TcHmiSrv.Core.Tools.Queries
         public override int GetHashCode(Value obj)
         {
             _ = obj.ThrowIfNull(nameof(obj));
-            // The hash comes from Value itself and not from the rules above; values this comparer
-            // treats as equal, such as a Map and a Struct in relaxed mode, may hash differently.
-            return obj.GetHashCode();
+            // The hash follows the rules above: a Struct hashes like a Map in relaxed mode, and
+            // strings are hashed with the configured string comparer.
+            var type = obj.Type;
+            if (type == ValueType.String && !obj.IsEmpty)
+            {
+                return StringComparer.GetHashCode(obj.GetString());
+            }
+
+            return (RelaxedTypeComparison && type == ValueType.Struct ? ValueType.Map : type).GetHashCode();
         }
     }
 }
