@@ -1315,8 +1315,12 @@ namespace TcHmiSrv.Core
                                         catch (FormatException)
                                         {
                                             // Text that is not valid Base64 becomes an empty array
-                                            // even when throwOnError is true. This branch never
-                                            // rethrows.
+                                            // unless throwOnError is set.
+                                            if (throwOnError)
+                                            {
+                                                throw;
+                                            }
+
                                             _value = Array.Empty<Byte>();
                                         }
                                     }
@@ -5194,6 +5198,11 @@ namespace TcHmiSrv.Core
                     if (conversionType == typeof(String))
                     {
                         return Convert.ToBase64String(array);
+                    }
+
+                    if (conversionType == typeof(Decimal))
+                    {
+                        return GetDecimal();
                     }
 
                     // Other targets get the raw byte array, which the final Convert.ChangeType
