@@ -99,9 +99,14 @@ namespace Internals.DotNet
                     if (input.StartsWith(key, StringComparison.Ordinal))
                     {
                         // The rest of the string must be a dotted version, e.g. "netcoreapp3.1"
-                        // leaves "3.1". Version.TryParse needs at least two components, so "net48"
-                        // leaves "48" and fails.
+                        // leaves "3.1". A .NET Framework version without dots, such as "48" in
+                        // "net48", is read one digit per component, giving 4.8.
                         var remainder = input.AsSpan(key.Length);
+
+                        if (pair.Value == TargetFramework.NetFramework && remainder.IndexOf('.') < 0)
+                        {
+                            remainder = string.Join(".", remainder.ToArray()).AsSpan();
+                        }
 
                         if (Version.TryParse(remainder, out var version))
                         {
