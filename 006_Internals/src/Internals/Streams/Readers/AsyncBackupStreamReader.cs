@@ -228,13 +228,13 @@ namespace Internals.Streams.Readers
 								{
 									_streamWriter.Dispose();
 
-									// Walks the names from the last to the first. The last backup
-									// is deleted, and every earlier name, ending with the main
-									// stream, is moved into the slot after it. The list itself
-									// stays the same.
+									// Walks the backups from the oldest to the newest, then the main
+									// name. The oldest backup is deleted, and every later name is
+									// moved into the slot before it, so the newest backup stays
+									// last. The list itself stays the same.
 									var firstRename = new FirstResetProperty();
 									T previousName = default;
-									foreach (var name in _names.Reverse())
+									foreach (var name in _names.Skip(1).Concat(_names.Take(1)))
 									{
 										if (firstRename)
 										{
