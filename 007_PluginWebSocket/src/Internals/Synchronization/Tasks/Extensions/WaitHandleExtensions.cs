@@ -14,16 +14,16 @@ internal static class WaitHandleExtensions
         var taskCompletionSource = (TaskCompletionSource<bool>) state;
         var result = !timedOut;
 
-        // This throws when the source is already completed, for example after a cancellation has
-        // won the race.
-        if (!taskCompletionSource.TrySetResult(result)) throw new InvalidOperationException($"Cannot set the result of the {taskCompletionSource.GetType()} to '{result}'.");
+        // This does nothing when the source is already completed, for example after a cancellation
+        // has won the race.
+        taskCompletionSource.TrySetResult(result);
     }
 
     static void SetCanceled(object state)
     {
         var taskCompletionSource = (TaskCompletionSource<bool>) state;
 
-        if (!taskCompletionSource.TrySetCanceled()) throw new InvalidOperationException($"Cannot set the {taskCompletionSource.GetType()} to canceled state'.");
+        taskCompletionSource.TrySetCanceled();
     }
 
     static void Unregister(RegisteredWaitHandle registeredWaitHandle)
