@@ -60,7 +60,10 @@ public static class WebSocketExtensions
       // Both encodings are shared static instances. UTF8Encoding has no mutable state, so
       // concurrent callers can use them.
       Encoding encoding = useByteOrderMark ? s_utf8Bom : s_utf8;
-      byte[] bytes = encoding.GetBytes(message);
+      byte[] preamble = encoding.GetPreamble();
+      byte[] bytes = new byte[preamble.Length + encoding.GetByteCount(message)];
+      Buffer.BlockCopy(preamble, 0, bytes, 0, preamble.Length);
+      encoding.GetBytes(message, 0, message.Length, bytes, preamble.Length);
 
       return bytes;
    }
