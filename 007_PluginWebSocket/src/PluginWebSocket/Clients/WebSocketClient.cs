@@ -341,17 +341,25 @@ public partial class WebSocketClient<TWebSocket> : IWebSocketClient<TWebSocket> 
         // The token source is swapped under the write lock so that CloseAsync and
         // CancelReceiveDataAsync, which read it under the same lock, never see a half-replaced
         // source. The linked source also cancels the loop when the caller's token is canceled.
-        await using (await _cancellationLock.WriteLockAsync(cancellationToken))
+        try
         {
-            _cancellationTokenSource?.Dispose();
-            _cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
-            _cancellationToken = _cancellationTokenSource.Token;
+            await using (await _cancellationLock.WriteLockAsync(cancellationToken))
+            {
+                _cancellationTokenSource?.Dispose();
+                _cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+                _cancellationToken = _cancellationTokenSource.Token;
+            }
+        }
+        catch
+        {
+            SetReceiveDataCompleted();
+            throw;
         }
         _receiveDataTask = ReceiveDataCoreAsync(receiveBufferSize);
         // The continuation runs on the default scheduler and is given the close-token creator as
         // its state. That delegate is only invoked if a close frame has been received, so the
         // close token is created at that moment.
-        _receiveDataCompletedTask = _receiveDataTask.ContinueWith(ReceiveDataCompletedAsync, closeConnectionCancellationTokenCreator, TaskScheduler.Default);
+        _receiveDataCompletedTask = _receiveDataTask.ContinueWith(ReceiveDataCompletedAsync, closeConnectionCancellationTokenCreator, TaskScheduler.Default).Unwrap();
     }
 
     /// <summary>
