@@ -45,6 +45,8 @@ namespace PluginWebSocket.Communication.Connections
 
             public TIdentifier Id { get; }
 
+            public bool IsCompleted => _completed.Task.IsCompleted;
+
             public void SetCompleted(TResponse response)
             {
                 _completed.SetResult(response);
@@ -397,9 +399,9 @@ namespace PluginWebSocket.Communication.Connections
 
                         // Each retry waits again on the same pending entry with the same timeout
                         // and does not send the data again. A reply that arrives late for the
-                        // first attempt still completes it. The loop only ends on a reply, on an
-                        // exception, or when Retry turns false.
-                        while (request.Retry)
+                        // first attempt still completes it. The loop ends on a reply, on an
+                        // exception, on cancellation, on a null completion, or when Retry turns false.
+                        while (request.Retry && !linkedCancellationToken.IsCancellationRequested && !_cancellationToken.IsCancellationRequested && !receivedResponseSource.IsCompleted)
                         {
                             // Retrying stops with an exception once the socket is no longer open,
                             // so a closed connection is not waited on again and again.
