@@ -520,14 +520,20 @@ namespace PluginWebSocket.Servers.Protocols.Tcp.Communication
 		private Boolean IsDataAvailable() => AvailableData > 0;
 
 		/// <summary>
-		/// Waits for data to become available within the specified amount of time. Spin-waits for the specified amount of time or until data is available.
+		/// Determines whether data is available or the peer has closed the connection.
+		/// </summary>
+		/// <returns><see langword="true"/> if data is available or the connection is closed; otherwise, <see langword="false"/>.</returns>
+		private Boolean IsDataAvailableOrClosed() => IsDataAvailable() || _client.Client?.Poll(0, SelectMode.SelectRead) == true;
+
+		/// <summary>
+		/// Waits for data to become available within the specified amount of time. Spin-waits for the specified amount of time or until data is available or the peer has closed the connection.
 		/// </summary>
 		/// <param name="timeout">The amount of time to wait for data to become available.</param>
 		/// <exception cref="TimeoutException">No data has become available to be read within the specified interval.</exception>
 		private void WaitForAvailableData(TimeSpan timeout)
 		{
 			// Check if data is available within the specified amount of time.
-			if (!(SpinWait.SpinUntil(IsDataAvailable, timeout))) throw new TimeoutException("No data has become available to be read within the specified interval.");
+			if (!(SpinWait.SpinUntil(IsDataAvailableOrClosed, timeout))) throw new TimeoutException("No data has become available to be read within the specified interval.");
 		}
 
 		/// <summary>
@@ -1115,6 +1121,9 @@ namespace PluginWebSocket.Servers.Protocols.Tcp.Communication
 						_disposeStarted = true;
 					}
 
+					// Dispose the writer.
+					_writer.Dispose();
+
 					// Dispose the client.
 					_client.Dispose();
 
@@ -1123,9 +1132,6 @@ namespace PluginWebSocket.Servers.Protocols.Tcp.Communication
 
 					// Dispose the reader.
 					_reader.Dispose();
-
-					// Dispose the writer.
-					_writer.Dispose();
 
 					// Wait for the background tasks to finish running.
 					_checkAliveTask?.WaitForCompletion();
