@@ -108,8 +108,9 @@ namespace PluginWebSocket.Servers.Protocols.Tcp.Communication
                         var upgradeFound = false;
                         var connectionFound = false;
                         var webSocketKeyFound = false;
-                        // Headers are matched by prefix and without regard to case, so "Upgrade:
-                        // websocket" also matches a longer value that starts with those words.
+                        // Headers other than Connection are matched by prefix and without regard
+                        // to case, so "Upgrade: websocket" also matches a longer value that starts
+                        // with those words. Connection is matched by its comma-separated tokens.
                         foreach (var header in GetRequestHeaders(request))
                         {
                             if (header.StartsWith(HeaderUpgradeWebSocket, StringComparison.OrdinalIgnoreCase))
@@ -123,7 +124,7 @@ namespace PluginWebSocket.Servers.Protocols.Tcp.Communication
 
                                 upgradeFound = true;
                             }
-                            else if (header.StartsWith(HeaderConnectionUpgrade, StringComparison.OrdinalIgnoreCase))
+                            else if (IsConnectionUpgradeHeader(header))
                             {
                                 if (connectionFound)
                                     throw new InvalidOperationException("Header 'Connection: Upgrade' not found.",
@@ -170,7 +171,8 @@ namespace PluginWebSocket.Servers.Protocols.Tcp.Communication
 
             var subProtocol = requestOptions.SubProtocol;
             // An empty sub-protocol is rejected because null already means "echo the client's
-            // header, if any". An empty value would write a blank Sec-WebSocket-Protocol line.
+            // first offered value, if any". An empty value would write a blank
+            // Sec-WebSocket-Protocol line.
             if (subProtocol == string.Empty)
                 throw new ArgumentException("Empty string is not a valid sub protocol value. Please use 'null' to specify no value.", nameof(requestOptions));
 
@@ -220,9 +222,9 @@ namespace PluginWebSocket.Servers.Protocols.Tcp.Communication
 
                 #region Step #3
 
-                // A sub-protocol from the options wins. Otherwise the client's header value is
-                // echoed back whole, which may be a comma-separated list.
-                string? protocol = subProtocol ?? GetRequestHeaderValue(HeaderNameSecWebSocketProtocol, headers, false);
+                // A sub-protocol from the options wins. Otherwise the first value of the client's
+                // comma-separated header is echoed back.
+                string? protocol = subProtocol ?? GetRequestHeaderValue(HeaderNameSecWebSocketProtocol, headers, false)?.Split(',')[0].Trim();
                 _client.SubProtocol = protocol;
 
                 var responseBuilder = new StringBuilder();
@@ -363,6 +365,20 @@ namespace PluginWebSocket.Servers.Protocols.Tcp.Communication
         #endregion
 
         #region Methods (private)
+
+        private static bool IsConnectionUpgradeHeader(string header)
+        {
+            var separator = header.IndexOf(':');
+            if (separator < 0 || !header.Substring(0, separator).Trim().Equals("Connection", StringComparison.OrdinalIgnoreCase))
+                return false;
+
+            foreach (var token in header.Substring(separator + 1).Split(','))
+            {
+                if (token.Trim().Equals("Upgrade", StringComparison.OrdinalIgnoreCase)) return true;
+            }
+
+            return false;
+        }
 
         private void Dispose(bool disposing)
         {
