@@ -194,6 +194,22 @@ namespace Internals.DotNet
         {
             if (!string.IsNullOrEmpty(input))
             {
+                // The display-name form, for example ".NETFramework,Version=v4.8".
+                int commaIndex = input.IndexOf(',');
+
+                if (commaIndex > 0
+                    && s_targetFrameworkDisplayNames.TryGetValue(input.Substring(0, commaIndex), out TargetFramework displayFramework))
+                {
+                    string versionPart = input.Substring(commaIndex + 1);
+
+                    if (versionPart.StartsWith(VersionPrefix, StringComparison.Ordinal)
+                        && Version.TryParse(versionPart.Substring(VersionPrefix.Length), out Version? displayVersion))
+                    {
+                        targetFramework = new TargetFrameworkMoniker(displayFramework, displayVersion);
+                        return true;
+                    }
+                }
+
                 // Dictionary order decides which prefix is tried first; "net" is a prefix of the
                 // other two names, so it must come after them or "netstandard2.0" would be read as
                 // "net" plus "standard2.0".
@@ -204,9 +220,15 @@ namespace Internals.DotNet
                     if (input.StartsWith(name, StringComparison.Ordinal))
                     {
                         // A failed version parse stops the search instead of trying shorter
-                        // prefixes. "net48" also fails here, because Version.TryParse needs at
-                        // least a major and a minor part.
-                        if (!Version.TryParse(input.Substring(name.Length), out Version? version))
+                        // prefixes. The compact "net48" form is read one digit per component.
+                        string versionText = input.Substring(name.Length);
+
+                        if (keyValuePair.Value == TargetFramework.NetFramework && versionText.IndexOf('.') < 0)
+                        {
+                            versionText = string.Join(".", versionText.ToCharArray());
+                        }
+
+                        if (!Version.TryParse(versionText, out Version? version))
                         {
                             break;
                         }
