@@ -493,7 +493,11 @@ internal abstract class DirectJsonConverter<TRead, TWrite> : JsonConverter<TRead
             catch (JsonReaderException) { throw; }
             catch (Exception ex) { throw new JsonDeserializationException(startProperty == null ? $"Deserializing JSON failed because an error occurred while a new instance of type '{typeof(TRead)}' was created from a specified value." : $"Deserializing JSON failed because an error occurred while a specified value was deserialized to the property with the following name: {startProperty}", reader, ex); }
 
-            var outerRead = reader.Read();
+            // A single top-level value leaves the reader on its own token, like the end tokens above.
+            var outerRead = (startTokenType == JsonToken.None && tokenType != JsonToken.None) || reader.Read();
+
+            // A reader that holds no tokens at all would otherwise restart the None pass forever.
+            if (!outerRead && tokenType == JsonToken.None) { throw new JsonDeserializationException("Deserializing JSON failed because of missing JSON data.", reader); }
 
             // Running out of input while an object or array is still open means its end token is
             // missing.

@@ -236,8 +236,9 @@ namespace Internals.Json.Newtonsoft.Converters
 
     /// <summary>
     /// A string is tried as an ISO 8601 duration only when it starts with 'P'. If XmlConvert
-    /// rejects it, the same string falls back to DeserializeString. For example, "PT1M30S" parses
-    /// to 1 minute 30 seconds, while "Park" reaches DeserializeString.
+    /// rejects it, or DeserializeTimeSpan returns false, the same string falls back to
+    /// DeserializeString. For example, "PT1M30S" parses to 1 minute 30 seconds, while "Park"
+    /// reaches DeserializeString.
     /// </summary>
     private bool TryDeserializeTimeSpan(ref TRead existingValue, string propertyName, string value)
     {
@@ -249,7 +250,10 @@ namespace Internals.Json.Newtonsoft.Converters
         try
         {
           // Try to parse the string using ISO 8601 duration conversion
-          return DeserializeTimeSpan(ref existingValue, propertyName, XmlConvert.ToTimeSpan(value));
+          if (DeserializeTimeSpan(ref existingValue, propertyName, XmlConvert.ToTimeSpan(value)))
+          {
+            return true;
+          }
         }
         catch (FormatException)
         {

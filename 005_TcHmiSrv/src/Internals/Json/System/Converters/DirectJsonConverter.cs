@@ -524,8 +524,16 @@ namespace Internals.Json.System.Converters
                 }
 
                 // Advancing happens here, after the handlers run, so a handler that consumed a
-                // nested value leaves the reader on its last token.
-                var readerRead = reader.Read();
+                // nested value leaves the reader on its last token. A single top-level value is
+                // not advanced past, so the reader stays on it.
+                var readerRead = (startTokenType == JsonTokenType.None && tokenType != JsonTokenType.None) || reader.Read();
+
+                // A reader that holds no tokens at all would otherwise restart the None pass
+                // forever.
+                if (!readerRead && tokenType == JsonTokenType.None)
+                {
+                    throw new JsonException("Deserializing JSON failed because of missing JSON data.");
+                }
 
                 if (!readerRead && startTokenType != JsonTokenType.None)
                 {

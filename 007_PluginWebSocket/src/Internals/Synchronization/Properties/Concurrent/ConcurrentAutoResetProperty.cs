@@ -13,7 +13,7 @@ internal class ConcurrentAutoResetProperty<T> : AutoResetProperty<T>
     public ConcurrentAutoResetProperty(T value, T defaultValue) : base(value, defaultValue)
     { }
 
-    public ConcurrentAutoResetProperty(T defaultValue) : base(defaultValue, defaultValue)
+    public ConcurrentAutoResetProperty(T defaultValue) : base(defaultValue)
     { }
 
     public ConcurrentAutoResetProperty()
