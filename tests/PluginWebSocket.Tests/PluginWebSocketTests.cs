@@ -74,11 +74,10 @@ public class PluginWebSocketTests
 
     private sealed record Response(int Id, string Text) : IIdentifiable<int>;
 
-    private sealed record Request(int Id, string Data, TimeSpan Timeout) : IRequest<int, string>
+    private sealed record Request(int Id, string Data, TimeSpan Timeout, bool Retry = false) : IRequest<int, string>
     {
         public Exception? SendException => null;
         public bool ResponseRequired => true;
-        public bool Retry => false;
     }
 
     /// <summary>Messages are "id:text" both ways.</summary>
@@ -105,6 +104,23 @@ public class PluginWebSocketTests
         var response = await Within(connection.SendAsync(new Request(7, "7:question", Wait)));
         Assert.Equal(new Response(7, "answer"), response);
         await Assert.ThrowsAsync<TimeoutException>(() => connection.SendAsync(new Request(8, "8:question", TimeSpan.FromMilliseconds(200))));
+    }
+
+    [Fact]
+    public async Task Connection_RetriedRequest_EndsWhenTheCallerCancels()
+    {
+        var (server, connected) = await StartTcpSingleAsync();
+        await using var owner = server;
+        await using var connection = new TestConnection(new WebSocketClient());
+        await connection.ConnectAsync(server.Configuration.Endpoint);
+        await connection.StartAsync();
+        // The peer answers nothing, so the request waits again after each timeout until canceled.
+        await ReceiveAsync(await Within(connected));
+
+        using var cancellation = new CancellationTokenSource(TimeSpan.FromMilliseconds(300));
+        var send = connection.SendAsync(new Request(9, "9:question", TimeSpan.FromMilliseconds(100), true), cancellation.Token);
+        Assert.Same(send, await Task.WhenAny(send, Task.Delay(Wait)));
+        await Assert.ThrowsAsync<TimeoutException>(() => send);
     }
 
     [Fact]
@@ -205,6 +221,50 @@ public class PluginWebSocketTests
         await using var client = new WebSocketClient();
         await client.ConnectAsync(server.Configuration.Endpoint, new CancellationTokenSource(Wait).Token);
         await Within(connected);
+    }
+
+    [Fact]
+    public async Task TcpServer_AcceptsAConnectionHeaderWithSeveralTokens()
+    {
+        var (server, connected) = await StartTcpSingleAsync();
+        await using var owner = server;
+        using var plain = new System.Net.Sockets.TcpClient();
+        await plain.ConnectAsync(IPAddress.Loopback, server.Configuration.Endpoint.Port);
+        // Browsers send "Connection: keep-alive, Upgrade".
+        await plain.GetStream().WriteAsync("GET / HTTP/1.1\r\nHost: localhost\r\nUpgrade: websocket\r\nConnection: keep-alive, Upgrade\r\nSec-WebSocket-Key: dGhlIHNhbXBsZSBub25jZQ==\r\nSec-WebSocket-Version: 13\r\n\r\n"u8.ToArray());
+        await Within(connected);
+    }
+
+    [Fact]
+    public async Task TcpServer_SelectsOneOfSeveralOfferedSubProtocols()
+    {
+        var (server, connected) = await StartTcpSingleAsync();
+        await using var owner = server;
+        await using var client = new WebSocketClient();
+        client.Options!.AddSubProtocol("first");
+        client.Options.AddSubProtocol("second");
+        await client.ConnectAsync(server.Configuration.Endpoint, new CancellationTokenSource(Wait).Token);
+        Assert.Equal("first", client.SubProtocol);
+        Assert.Equal("first", (await Within(connected)).SubProtocol);
+    }
+
+    [Fact]
+    public async Task TcpClient_ReadEndsWhenThePeerCloses()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        try
+        {
+            using var peer = new System.Net.Sockets.TcpClient();
+            await peer.ConnectAsync(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+            using var client = new PluginWebSocket.Servers.Protocols.Tcp.Communication.TcpClient(await listener.AcceptTcpClientAsync());
+            peer.Close();
+            Assert.Equal(0, await Task.Run(() => client.Read(out _)).WaitAsync(Wait));
+        }
+        finally
+        {
+            listener.Stop();
+        }
     }
 
     [Fact]

@@ -115,6 +115,38 @@ public class DynamicSymbolsTests
     }
 
     [Fact]
+    public void GetSchema_AnswersForASymbolWithARecursiveDefinition()
+    {
+        const string json = "{\"$ref\":\"#/definitions/Node\",\"definitions\":{\"Node\":{\"type\":\"object\",\"properties\":{\"next\":{\"$ref\":\"#/definitions/Node\"}}}}}";
+        using var provider = new DynamicSymbolsProvider(new Dictionary<string, Symbol> { ["List"] = new SymbolWithDirectValue(null, null, new JsonSchemaValue(json.FromJson(), true)) });
+
+        var result = provider.GetSchema("List");
+
+        Assert.Equal(json, result.ToJson());
+    }
+
+    [Fact]
+    public void GetSchema_ResolvesANamedPropertyOfAClosedObject()
+    {
+        using var provider = new DynamicSymbolsProvider(new Dictionary<string, Symbol> { ["Motor"] = new ObjectSymbol(new Motor(), Generate(typeof(Motor))) });
+
+        var result = Run(provider, "GetSchema", writeValue: "Motor::Command::result").ToValue();
+
+        Assert.Equal(Definitions + "TcHmiSrv.Core.ErrorValue", (string)result["$ref"]);
+    }
+
+    [Fact]
+    public void Add_KeepsNoSymbolWhoseDefinitionConflicts()
+    {
+        Symbol Speed(string type) => new SymbolWithDirectValue(null, null, new JsonSchemaValue(("{\"$ref\":\"#/definitions/Speed\",\"definitions\":{\"Speed\":{\"type\":\"" + type + "\"}}}").FromJson(), true));
+        using var provider = new DynamicSymbolsProvider(new Dictionary<string, Symbol> { ["A"] = Speed("integer") });
+
+        Assert.Throws<DefinitionMismatchException>(() => provider.Add("B", Speed("string")));
+
+        Assert.False(provider.ContainsKey("B"));
+    }
+
+    [Fact]
     public void ValidatingReader_RaisesTheErrorOfAMessageThatBreaksTheSchema()
     {
         var schema = JSchema.Parse(Generate(typeof(Command)).ToString());

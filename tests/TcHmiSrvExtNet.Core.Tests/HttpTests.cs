@@ -19,6 +19,26 @@ public class HttpTests
 
     private static string Text(HttpResponseMessage message) => Encoding.ASCII.GetString(message.Body);
 
+    private static byte[] UploadInOneRequest(Value headers, byte[] body)
+    {
+        var directory = Directory.CreateTempSubdirectory().FullName;
+        using var manager = new UriBasedFileUploadHttpRequestMessageManager(directory);
+        var request = new Value
+        {
+            { "id", 1L },
+            { "request", "PUT /Config/ExtensionData/up.txt HTTP/1.1" },
+            { "headers", headers },
+            { "body", body },
+        };
+
+        var response = manager.Write(new Context(), new HttpRequestMessage(request));
+
+        Assert.Equal(HttpStatusCode.Created, (HttpStatusCode)response.Status);
+        var written = File.ReadAllBytes(Path.Combine(directory, "up.txt"));
+        Directory.Delete(directory, true);
+        return written;
+    }
+
     [Fact]
     public void ChunkedResponse_FramesEachReadAsAChunkAndEndsWithAnEmptyOne()
     {
@@ -74,5 +94,38 @@ public class HttpTests
         Assert.Equal(HttpStatusCode.Created, (HttpStatusCode)response.Status);
         Assert.Equal(content, File.ReadAllBytes(Path.Combine(directory, "up.txt")));
         Directory.Delete(directory, true);
+    }
+
+    [Fact]
+    public void DeflateUpload_ReadsTheZlibWrappedBody()
+    {
+        var content = Encoding.ASCII.GetBytes("upload data");
+        var body = new MemoryStream();
+        using (var deflater = new ICSharpCode.SharpZipLib.Zip.Compression.Streams.DeflaterOutputStream(body) { IsStreamOwner = false })
+        {
+            deflater.Write(content);
+        }
+
+        var headers = new Value(new List<Value> { new Value { { "Content-Encoding", "deflate" } } });
+        Assert.Equal(content, UploadInOneRequest(headers, body.ToArray()));
+    }
+
+    [Fact]
+    public void Upload_FindsHeadersWhateverTheirLetterCase()
+    {
+        var content = Encoding.ASCII.GetBytes("upload data");
+        var body = new MemoryStream();
+        ICSharpCode.SharpZipLib.GZip.GZip.Compress(new MemoryStream(content), body, false);
+
+        var headers = new Value(new List<Value> { new Value { { "content-encoding", "gzip" } } });
+        Assert.Equal(content, UploadInOneRequest(headers, body.ToArray()));
+    }
+
+    [Fact]
+    public void Upload_TakesNullHeadersAsNoHeaders()
+    {
+        var content = Encoding.ASCII.GetBytes("upload data");
+
+        Assert.Equal(content, UploadInOneRequest(new Value(), content));
     }
 }

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
 using TcHmiSrv.Core;
 using TcHmiSrv.Core.Extensions;
 using TcHmiSrv.Core.Tools.Json.Extensions;
@@ -67,6 +70,31 @@ public class ValueAndJsonTests
 
         Assert.Equal(ValueType.UInt64, back.Type);
         Assert.Equal(ulong.MaxValue, (ulong)back);
+    }
+
+    [Fact]
+    public async Task Json_TextWithoutTokensFailsInsteadOfHanging()
+    {
+        var reading = Task.Run(() => Assert.ThrowsAny<JsonException>(() => " ".FromJson()));
+
+        Assert.Same(reading, await Task.WhenAny(reading, Task.Delay(TimeSpan.FromSeconds(10))));
+        await reading;
+    }
+
+    [Fact]
+    public void CommandGroup_AddRangeAddsToACallerSuppliedList()
+    {
+        var group = new CommandGroup("Ext", (IList<Command>)new Collection<Command>());
+
+        group.AddRange(new[] { new Command("Ext.A"), new Command("Ext.B") });
+
+        Assert.Equal(new[] { "Ext.A", "Ext.B" }, group.Select(c => c.Name));
+    }
+
+    [Fact]
+    public void Value_DecimalConvertsThroughIConvertible()
+    {
+        Assert.Equal(1.5m, ((IConvertible)new Value(1.5m)).ToDecimal(null));
     }
 
     private static Value Row(int a, string b) => new Value { { "a", a }, { "b", b } };
