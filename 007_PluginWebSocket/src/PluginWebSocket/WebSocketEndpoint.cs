@@ -228,18 +228,18 @@ namespace PluginWebSocket
                 return null;
             }
 
-            foreach (var meta1 in properties.UnicastAddresses)
+            foreach (var unicastAddress in properties.UnicastAddresses)
             {
-                var address = meta1.Address;
+                var address = unicastAddress.Address;
                 if (addressFamilies is null)
                 {
                     return address;
                 }
 
                 var family = address.AddressFamily;
-                foreach (var meta2 in addressFamilies)
+                foreach (var addressFamily in addressFamilies)
                 {
-                    if (family == meta2)
+                    if (family == addressFamily)
                     {
                         return address;
                     }
@@ -284,9 +284,9 @@ namespace PluginWebSocket
             // Interfaces are tried in the order the system lists them, and the first acceptable
             // address wins. A null type list accepts every interface; a type listed twice only
             // repeats the same check.
-            foreach (var meta1 in NetworkInterface.GetAllNetworkInterfaces())
+            foreach (var networkInterface in NetworkInterface.GetAllNetworkInterfaces())
             {
-                var properties = meta1.GetIPProperties();
+                var properties = networkInterface.GetIPProperties();
                 if (networkInterfaceTypes is null)
                 {
                     var address = GetLocalAddressCore(properties, addressFamilies);
@@ -297,10 +297,10 @@ namespace PluginWebSocket
                 }
                 else
                 {
-                    var interfaceType = meta1.NetworkInterfaceType;
-                    foreach (var meta2 in networkInterfaceTypes)
+                    var interfaceType = networkInterface.NetworkInterfaceType;
+                    foreach (var networkInterfaceType in networkInterfaceTypes)
                     {
-                        if (interfaceType == meta2)
+                        if (interfaceType == networkInterfaceType)
                         {
                             var address = GetLocalAddressCore(properties, addressFamilies);
                             if (address is not null)
@@ -369,19 +369,19 @@ namespace PluginWebSocket
             // order whose family is listed wins; with a null list the first entry is returned
             // whatever its family.
             var hostInformation = Dns.GetHostEntry(hostNameOrAddress);
-            foreach (var meta1 in hostInformation.AddressList)
+            foreach (var address in hostInformation.AddressList)
             {
                 if (addressFamilies is null)
                 {
-                    return meta1;
+                    return address;
                 }
 
-                var family = meta1.AddressFamily;
-                foreach (var meta2 in addressFamilies)
+                var family = address.AddressFamily;
+                foreach (var addressFamily in addressFamilies)
                 {
-                    if (family == meta2)
+                    if (family == addressFamily)
                     {
-                        return meta1;
+                        return address;
                     }
                 }
             }

@@ -5311,8 +5311,8 @@ namespace TcHmiSrv.Core
                 }
 
                 // Text is parsed by member name. Numbers are mapped through Enum.ToObject.
-                return value is String text1
-                    ? Enum.Parse(conversionType, text1)
+                return value is String text
+                    ? Enum.Parse(conversionType, text)
                     : Enum.ToObject(conversionType, value);
             }
 
