@@ -168,8 +168,12 @@ namespace TcHmiSrv.Management
                         ExtensionWithPath extWithPath = _instance as ExtensionWithPath;
 
                         // The path must be assigned before Init runs, because Init is the first
-                        // call the extension receives from the host.
-                        extWithPath.ExtensionPath = _path;
+                        // call the extension receives from the host. A retry after a failed Init
+                        // finds it set already.
+                        if (extWithPath.ExtensionPath != _path)
+                        {
+                            extWithPath.ExtensionPath = _path;
+                        }
                         ext = extWithPath;
                     }
                     // otherwise just initialize it

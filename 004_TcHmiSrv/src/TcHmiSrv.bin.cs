@@ -90,9 +90,10 @@ namespace TcHmiSrv {
               Marshal.Copy(value, 0, _data, len);
             }
 
-            // Size is not touched here. Set it separately, as set_binary does, or Data reads back
-            // with the old length.
+            // Size follows the new buffer, so Data never reads past it; set_binary then narrows
+            // it to the requested length.
             TcHmiSrvExtPINVOKE.Binary_data_set(swigCPtr, _data);
+            Size = value == null ? 0 : (uint)value.Length;
           }
         }
         get {  

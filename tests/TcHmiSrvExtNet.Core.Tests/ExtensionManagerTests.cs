@@ -1,6 +1,10 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
 using TcHmiSrv.Core;
 using TcHmiSrv.Management;
 
@@ -35,6 +39,32 @@ public class ExtensionManagerTests
         Assert.Equal((host, context), TestExtension.Initialized);
         Assert.Equal(5, manager.InvokeMethod("Add", new object[] { 2, 3 }));
         Assert.Throws<InvalidOperationException>(() => manager.Initialize(host, context));
+    }
+
+    [Fact]
+    public void ExtensionManager_InitializesAnExtensionWithPathAgainAfterAFailedInit()
+    {
+        const string source = """
+            [assembly: TcHmiSrv.Management.ExtensionType(typeof(PathExt))]
+            public class PathExt : TcHmiSrv.Management.ExtensionWithPath
+            {
+                private int _calls;
+                public override TcHmiSrv.Core.ErrorValue Init(TcHmiSrv.Core.ITcHmiSrvExtHost host, TcHmiSrv.Core.Context context) =>
+                    ++_calls == 1 ? TcHmiSrv.Core.ErrorValue.HMI_E_FAIL : TcHmiSrv.Core.ErrorValue.HMI_SUCCESS;
+            }
+            """;
+        var runtime = Path.GetDirectoryName(typeof(object).Assembly.Location)!;
+        var references = Directory.GetFiles(runtime, "System.*.dll").Where(f => !f.Contains("Native")).Append(typeof(object).Assembly.Location)
+            .Append(typeof(Value).Assembly.Location).Append(typeof(ExtensionWithPath).Assembly.Location);
+        var path = Path.Combine(Directory.CreateTempSubdirectory("manager").FullName, "PathExt.dll");
+        Assert.True(CSharpCompilation.Create("PathExt", [CSharpSyntaxTree.ParseText(source)], references.Select(f => MetadataReference.CreateFromFile(f)),
+            new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary)).Emit(path).Success);
+        using var manager = new ExtensionManager(Assembly.LoadFrom(path));
+        var host = HostRecorder.Create<ITcHmiSrvExtHost>();
+
+        Assert.Equal(ErrorValue.HMI_E_FAIL, manager.Initialize(host, new Context()));
+        Assert.Equal(ErrorValue.HMI_SUCCESS, manager.Initialize(host, new Context()));
+        Assert.Equal(path, manager.InvokeMethod("get_ExtensionPath", Array.Empty<object>()));
     }
 
     [Fact]

@@ -97,6 +97,20 @@ public class ValueAndJsonTests
         Assert.Equal(1.5m, ((IConvertible)new Value(1.5m)).ToDecimal(null));
     }
 
+    [Fact]
+    public void ShallowCopy_GivesTheCopyItsOwnStrings()
+    {
+        var group = new CommandGroup("Ext");
+        var command = new Command("Ext.A");
+        var context = new Context { Domain = "Ext" };
+
+        group.ShallowCopy().Domain = "Other";
+        command.ShallowCopy().Name = "Ext.B";
+        context.ShallowCopy().Domain = "Other";
+
+        Assert.Equal(("Ext", "Ext.A", "Ext"), (group.Domain, command.Name, context.Domain));
+    }
+
     private static Value Row(int a, string b) => new Value { { "a", a }, { "b", b } };
 
     private static Value Filter(string comparator, Value value, string path) => new Value { { "comparator", comparator }, { "value", value }, { "path", path } };

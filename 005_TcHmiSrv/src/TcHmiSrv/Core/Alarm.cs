@@ -28,13 +28,13 @@ namespace TcHmiSrv.Core
         /// Holds the value for the domain property.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        readonly DefaultNonNullable<string> _domain = new DefaultNonNullable<string>(String.Empty);
+        DefaultNonNullable<string> _domain = new DefaultNonNullable<string>(String.Empty);
 
         /// <summary>
         /// Holds the value for the name property.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        readonly DefaultNonNullable<string> _name = new DefaultNonNullable<string>(String.Empty);
+        DefaultNonNullable<string> _name = new DefaultNonNullable<string>(String.Empty);
 
         /// <summary>
         /// Starts as Reset. Because of the || in UpdateActiveState, only Wait can make an alarm
@@ -427,11 +427,17 @@ namespace TcHmiSrv.Core
         }
 
         /// <summary>
-        /// Copies the field references, so the copy shares the Parameters value and the domain and
-        /// name holders with this instance.
+        /// Copies the field references, so the copy shares the Parameters value with this instance.
+        /// The domain and name get their own holders, so setting them on the copy leaves this
+        /// instance unchanged.
         /// </summary>
         public Alarm ShallowCopy() // IShallowCopyable<Alarm>
-            => MemberwiseClone() as Alarm;
+        {
+            var copy = MemberwiseClone() as Alarm;
+            copy._domain = new DefaultNonNullable<string>(String.Empty) { Value = _domain.Value };
+            copy._name = new DefaultNonNullable<string>(String.Empty) { Value = _name.Value };
+            return copy;
+        }
 
         #endregion // ICopyable
 

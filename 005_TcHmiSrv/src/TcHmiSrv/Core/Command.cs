@@ -36,7 +36,7 @@ namespace TcHmiSrv.Core
         /// Holds the full name (including namespaces) of the symbol this command is for.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        readonly DefaultNonNullable<string> _name = new DefaultNonNullable<string>(String.Empty);
+        DefaultNonNullable<string> _name = new DefaultNonNullable<string>(String.Empty);
 
         /// <summary>
         /// Holds the in context normalized name of the symbol this command is for.
@@ -46,37 +46,37 @@ namespace TcHmiSrv.Core
         /// property, but imune against variable changes.
         /// </remarks>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        readonly DefaultNonNullable<string> _mapping = new DefaultNonNullable<string>(String.Empty);
+        DefaultNonNullable<string> _mapping = new DefaultNonNullable<string>(String.Empty);
 
         /// <summary>
         /// Holds the value for the domain property.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        readonly DefaultNonNullable<string> _domain = new DefaultNonNullable<string>(String.Empty);
+        DefaultNonNullable<string> _domain = new DefaultNonNullable<string>(String.Empty);
 
         /// <summary>
         /// Holds the value for the custom data property.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        readonly DefaultNonNullable<string> _customerData = new DefaultNonNullable<string>(String.Empty);
+        DefaultNonNullable<string> _customerData = new DefaultNonNullable<string>(String.Empty);
 
         /// <summary>
         ///  Holds the value for the path property.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        readonly DefaultNonNullable<string> _path = new DefaultNonNullable<string>(String.Empty);
+        DefaultNonNullable<string> _path = new DefaultNonNullable<string>(String.Empty);
 
         /// <summary>
         /// Holds the result string of the command execution.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        readonly DefaultNonNullable<string> _resultString = new DefaultNonNullable<string>(String.Empty);
+        DefaultNonNullable<string> _resultString = new DefaultNonNullable<string>(String.Empty);
 
         /// <summary>
         /// Holds the .NET symbol name.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        readonly DefaultNonNullable<string> _symbolName = new DefaultNonNullable<string>(String.Empty);
+        DefaultNonNullable<string> _symbolName = new DefaultNonNullable<string>(String.Empty);
 
         #endregion // Fields
 
@@ -607,10 +607,21 @@ namespace TcHmiSrv.Core
         }
 
         /// <summary>
-        /// Shares the read, write and extension values and the string holders with this instance.
+        /// Shares the read, write and extension values with this instance. The strings get their own
+        /// holders, so setting them on the copy leaves this instance unchanged.
         /// </summary>
         public Command ShallowCopy() // IShallowCopyable<Command>
-            => MemberwiseClone() as Command;
+        {
+            var copy = MemberwiseClone() as Command;
+            copy._name = new DefaultNonNullable<string>(String.Empty) { Value = _name.Value };
+            copy._mapping = new DefaultNonNullable<string>(String.Empty) { Value = _mapping.Value };
+            copy._domain = new DefaultNonNullable<string>(String.Empty) { Value = _domain.Value };
+            copy._customerData = new DefaultNonNullable<string>(String.Empty) { Value = _customerData.Value };
+            copy._path = new DefaultNonNullable<string>(String.Empty) { Value = _path.Value };
+            copy._resultString = new DefaultNonNullable<string>(String.Empty) { Value = _resultString.Value };
+            copy._symbolName = new DefaultNonNullable<string>(String.Empty) { Value = _symbolName.Value };
+            return copy;
+        }
 
         #endregion // ICopyable
 

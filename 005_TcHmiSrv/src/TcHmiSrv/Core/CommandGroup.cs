@@ -89,7 +89,7 @@ namespace TcHmiSrv.Core
             set => _domain.Value = value;
         }
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        readonly DefaultNonNullable<string> _domain;
+        DefaultNonNullable<string> _domain;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="CommandGroup"/> class.
@@ -381,9 +381,14 @@ namespace TcHmiSrv.Core
 
         /// <summary>
         /// Shares the command list, so adds and removes through the copy affect this group as well.
+        /// The domain gets its own holder, so setting it on the copy leaves this group unchanged.
         /// </summary>
         public CommandGroup ShallowCopy() // IShallowCopyable<CommandGroup>
-            => MemberwiseClone() as CommandGroup;
+        {
+            var copy = MemberwiseClone() as CommandGroup;
+            copy._domain = new DefaultNonNullable<string>(string.Empty) { Value = _domain.Value };
+            return copy;
+        }
 
         #endregion // ICopyable
 

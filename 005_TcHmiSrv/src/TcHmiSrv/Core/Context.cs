@@ -20,13 +20,13 @@ namespace TcHmiSrv.Core
         /// Holds the value for the domain property.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        readonly DefaultNonNullable<string> _domain = new DefaultNonNullable<string>(String.Empty);
+        DefaultNonNullable<string> _domain = new DefaultNonNullable<string>(String.Empty);
 
         /// <summary>
         /// Holds the session for this context. Its getter and setter delegate to this holder.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        readonly CreatedNonNullable<Session, Session> _session
+        CreatedNonNullable<Session, Session> _session
             = new CreatedNonNullable<Session, Session>();
 
         #endregion // Fields
@@ -155,10 +155,16 @@ namespace TcHmiSrv.Core
                };
 
         /// <summary>
-        /// Shares the session and domain holders with this instance.
+        /// The copy refers to the same Session object, but the session and domain get their own
+        /// holders, so setting either on the copy leaves this instance unchanged.
         /// </summary>
         public Context ShallowCopy()
-            => this.MemberwiseClone() as Context;
+        {
+            var copy = this.MemberwiseClone() as Context;
+            copy._domain = new DefaultNonNullable<string>(String.Empty) { Value = _domain.Value };
+            copy._session = new CreatedNonNullable<Session, Session>(_session.Value);
+            return copy;
+        }
 
         #endregion
 

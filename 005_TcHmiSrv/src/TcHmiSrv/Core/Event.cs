@@ -16,13 +16,13 @@ namespace TcHmiSrv.Core
     public class Event : IComparable<Event>, ICopyable<Event>, IEquatable<Event>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly DefaultNonNullable<String> _domain = new DefaultNonNullable<String>( String.Empty );
+        private DefaultNonNullable<String> _domain = new DefaultNonNullable<String>( String.Empty );
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly DefaultNonNullable<String> _name = new DefaultNonNullable<String>( String.Empty );
+        private DefaultNonNullable<String> _name = new DefaultNonNullable<String>( String.Empty );
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly CreatedNonNullable<Session, Session> _session = new CreatedNonNullable<Session, Session>();
+        private CreatedNonNullable<Session, Session> _session = new CreatedNonNullable<Session, Session>();
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private DateTime _timeReceived = UnixTime.UnixEpoch;
@@ -142,9 +142,13 @@ namespace TcHmiSrv.Core
 
         public Event ShallowCopy()
         {
-            // Copies the field wrappers by reference, so changing Name or Domain on the copy also
-            // changes the original.
-            return MemberwiseClone() as Event;
+            // The field wrappers are renewed, so changing Name, Domain or Session on the copy
+            // leaves the original unchanged.
+            var copy = MemberwiseClone() as Event;
+            copy._domain = new DefaultNonNullable<String>( String.Empty ) { Value = _domain.Value };
+            copy._name = new DefaultNonNullable<String>( String.Empty ) { Value = _name.Value };
+            copy._session = new CreatedNonNullable<Session, Session>( _session.Value );
+            return copy;
         }
 
         public Boolean Equals( Event other )

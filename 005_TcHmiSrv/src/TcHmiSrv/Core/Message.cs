@@ -17,10 +17,10 @@ namespace TcHmiSrv.Core
     public class Message : ILocalizable, IComparable<Message>, ICopyable<Message>, IEquatable<Message>
     {
         [DebuggerBrowsable( DebuggerBrowsableState.Never )]
-        private readonly DefaultNonNullable<String> _domain = new DefaultNonNullable<String>( String.Empty );
+        private DefaultNonNullable<String> _domain = new DefaultNonNullable<String>( String.Empty );
 
         [DebuggerBrowsable( DebuggerBrowsableState.Never )]
-        private readonly DefaultNonNullable<String> _name = new DefaultNonNullable<String>( String.Empty );
+        private DefaultNonNullable<String> _name = new DefaultNonNullable<String>( String.Empty );
 
         [DebuggerBrowsable( DebuggerBrowsableState.Never )]
         private DateTime _timeRaised = UnixTime.UnixEpoch;
@@ -148,9 +148,12 @@ namespace TcHmiSrv.Core
 
         public Message ShallowCopy()
         {
-            // Shares the Parameters value and the name wrappers with the original, so later edits
-            // on one show on the other.
-            return MemberwiseClone() as Message;
+            // Shares the Parameters value with the original, so later edits on one show on the
+            // other. The domain and name get their own wrappers.
+            var copy = MemberwiseClone() as Message;
+            copy._domain = new DefaultNonNullable<String>( String.Empty ) { Value = _domain.Value };
+            copy._name = new DefaultNonNullable<String>( String.Empty ) { Value = _name.Value };
+            return copy;
         }
 
         public Boolean Equals( Message other )

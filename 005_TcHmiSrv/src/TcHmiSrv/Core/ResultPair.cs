@@ -19,7 +19,7 @@ namespace TcHmiSrv.Core
         /// constructor is used.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly DefaultNonNullable<string> _text = new DefaultNonNullable<string>(string.Empty);
+        private DefaultNonNullable<string> _text = new DefaultNonNullable<string>(string.Empty);
 
         #endregion
 
@@ -57,10 +57,15 @@ namespace TcHmiSrv.Core
         public ResultPair DeepCopy() => new ResultPair(Result, string.Copy(Text));
 
         /// <summary>
-        /// MemberwiseClone shares the _text holder, so setting Text on the copy also changes the
-        /// original.
+        /// The copy gets its own _text holder, so setting Text on the copy leaves the original
+        /// unchanged.
         /// </summary>
-        public ResultPair ShallowCopy() => (ResultPair)MemberwiseClone();
+        public ResultPair ShallowCopy()
+        {
+            var copy = (ResultPair)MemberwiseClone();
+            copy._text = new DefaultNonNullable<string>(string.Empty) { Value = _text.Value };
+            return copy;
+        }
 
         public bool Equals(ResultPair? other) => this == other;
 

@@ -15,13 +15,13 @@ namespace TcHmiSrv.Core
         #region Field members
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly DefaultNonNullable<string> _id = new DefaultNonNullable<string>(string.Empty);
+        private DefaultNonNullable<string> _id = new DefaultNonNullable<string>(string.Empty);
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly DefaultNonNullable<string> _locale = new DefaultNonNullable<string>(string.Empty);
+        private DefaultNonNullable<string> _locale = new DefaultNonNullable<string>(string.Empty);
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly DefaultNonNullable<string> _user = new DefaultNonNullable<string>(string.Empty);
+        private DefaultNonNullable<string> _user = new DefaultNonNullable<string>(string.Empty);
 
         #endregion
 
@@ -81,10 +81,17 @@ namespace TcHmiSrv.Core
         };
 
         /// <summary>
-        /// The copy shares the three string holders with the original, so a setter on either one
-        /// changes both.
+        /// The three strings get their own holders, so a setter on either one leaves the other
+        /// unchanged.
         /// </summary>
-        public Session ShallowCopy() => (Session)MemberwiseClone();
+        public Session ShallowCopy()
+        {
+            var copy = (Session)MemberwiseClone();
+            copy._id = new DefaultNonNullable<string>(string.Empty) { Value = _id.Value };
+            copy._locale = new DefaultNonNullable<string>(string.Empty) { Value = _locale.Value };
+            copy._user = new DefaultNonNullable<string>(string.Empty) { Value = _user.Value };
+            return copy;
+        }
 
         public bool Equals(Session? other) => this == other;
 

@@ -15,7 +15,9 @@ namespace Internals.Streams.Readers {
 
         protected Int32 MaxLength { get; }
 
-        protected AsyncBackupStreamReader(Stream stream, Encoding encoding, Int32 maxLength) : base( stream, encoding, true ) {
+        // Not started here, because the derived constructors still set their fields: the owner
+        // calls Start once the reader is constructed.
+        protected AsyncBackupStreamReader(Stream stream, Encoding encoding, Int32 maxLength) : base( stream, encoding, false ) {
             // Accepts a positive length or -1 for unlimited; 0 and other negatives are rejected.
             if ( maxLength == NullLenght || (maxLength < NullLenght && maxLength != InfiniteLenght) ) {
                 throw new ArgumentOutOfRangeException( nameof(maxLength), maxLength, $"The maximum length must be greater than zero or equal to {InfiniteLenght}." );

@@ -182,7 +182,7 @@ namespace Internals.Synchronization.Properties
         {
         }
 
-        public ThreadSafeProperty(TValue value, bool readerWriter) : this(value, readerWriter ? ReaderWriterLockProvider.Provider : default)
+        public ThreadSafeProperty(TValue value, bool readerWriter) : this(value, readerWriter ? ReaderWriterLockProvider.Provider : MonitoredLockProvider.Provider)
         {
         }
         

@@ -68,8 +68,10 @@ namespace Internals.Streams.Readers
 		/// <param name="maxLength">Set to -1 for an infinite length, otherwise, this value is used as the maximum length of a chunk.</param>
 		/// <exception cref="ArgumentNullException"><paramref name="stream"/> or <paramref name="encoding"/> is <see langword="null"/>.</exception>
 		/// <exception cref="ArgumentOutOfRangeException"><paramref name="maxLength"/> is zero or smaller than -1.</exception>
+		/// <remarks>Reading is not started here, because the derived constructors still set their
+		/// fields: the owner calls <see cref="AsyncStreamReader.Start"/> once the reader is constructed.</remarks>
 		protected AsyncBackupStreamReader(Stream stream, Encoding encoding, int maxLength)
-			: base(stream, encoding, true)
+			: base(stream, encoding, false)
 		{
 			// Accepted values are -1, meaning no splitting, or any positive number. Zero and
 			// values below -1 are rejected.

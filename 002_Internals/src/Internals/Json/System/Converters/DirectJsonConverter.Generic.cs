@@ -332,16 +332,16 @@ namespace Internals.Json.System.Converters
                                 IConvertible value;
 
                                 // Tries the narrowest exact form first: long, then ulong, then
-                                // double, then decimal. So 3 stays an integer while 3.5 goes
-                                // through double.
+                                // decimal, then double. So 3 stays an integer, 3.5 goes through
+                                // decimal, and only numbers beyond decimal go through double.
                                 if (reader.TryGetInt64(out var longValue))
                                     value = new ConvertibleBigInteger(longValue);
                                 else if (reader.TryGetUInt64(out var ulongValue))
                                     value = new ConvertibleBigInteger(ulongValue);
-                                else if (reader.TryGetDouble(out var doubleValue))
-                                    value = ConvertibleBigInteger.Create(doubleValue);
                                 else if (reader.TryGetDecimal(out var decimalValue))
                                     value = ConvertibleBigInteger.Create(decimalValue);
+                                else if (reader.TryGetDouble(out var doubleValue))
+                                    value = ConvertibleBigInteger.Create(doubleValue);
                                 else
                                     throw new JsonException("Deserializing JSON failed because parsing the current number failed.");
 

@@ -422,8 +422,8 @@ namespace Internals.Json.System.Converters
                                 IConvertible value;
 
                                 // Tried from narrowest to widest, so that integers keep their
-                                // exact value and only fractions or out-of-range values fall back
-                                // to double. Decimal is tried last.
+                                // exact value, fractions go through decimal and only values
+                                // beyond decimal's range fall back to double.
                                 if (reader.TryGetInt64(out var longValue))
                                 {
                                     value = new ConvertibleBigInteger(longValue);
@@ -432,13 +432,13 @@ namespace Internals.Json.System.Converters
                                 {
                                     value = new ConvertibleBigInteger(ulongValue);
                                 }
-                                else if (reader.TryGetDouble(out var doubleValue))
-                                {
-                                    value = ConvertibleBigInteger.Create(doubleValue);
-                                }
                                 else if (reader.TryGetDecimal(out var decimalValue))
                                 {
                                     value = ConvertibleBigInteger.Create(decimalValue);
+                                }
+                                else if (reader.TryGetDouble(out var doubleValue))
+                                {
+                                    value = ConvertibleBigInteger.Create(doubleValue);
                                 }
                                 else
                                 {

@@ -74,12 +74,10 @@ namespace TcHmiSrv.Core.Tools.Queries
         private static readonly IReadOnlyDictionary<String, IComparator> s_comparators = new ReadOnlyDictionary<String, IComparator>(CreateComparators());
 
         /// <summary>
-        /// Keyed only by the hash code of the filter Value, so two different filters with equal
-        /// hash codes share one cached predicate, and later changes to a cached filter are not
-        /// seen.
+        /// Keyed by a copy of the filter Value, so only equal filters share one cached predicate.
         /// </summary>
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private static readonly ConcurrentDictionary<Int32, Func<Value, Boolean>> s_expressions = new ConcurrentDictionary<Int32, Func<Value, Boolean>>();
+        private static readonly ConcurrentDictionary<Value, Func<Value, Boolean>> s_expressions = new ConcurrentDictionary<Value, Func<Value, Boolean>>();
 
         #endregion // Fields
 
@@ -201,8 +199,9 @@ namespace TcHmiSrv.Core.Tools.Queries
                 }
 
                 // The cache is only used when requested, and the null check is needed here because
-                // GetHashCode is called before CreateFromFilters can validate.
-                return s_expressions.GetOrAdd(filters.GetHashCode(), _ => CreateFromFilters(filters));
+                // the key is hashed before CreateFromFilters can validate. The key is a copy, so a
+                // filter changed later does not change the entry made for it.
+                return s_expressions.GetOrAdd(filters.DeepCopy(), _ => CreateFromFilters(filters));
             }
 
             return CreateFromFilters(filters);
