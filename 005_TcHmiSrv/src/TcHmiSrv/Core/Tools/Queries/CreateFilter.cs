@@ -199,9 +199,11 @@ namespace TcHmiSrv.Core.Tools.Queries
                 }
 
                 // The cache is only used when requested, and the null check is needed here because
-                // the key is hashed before CreateFromFilters can validate. The key is a copy, so a
-                // filter changed later does not change the entry made for it.
-                return s_expressions.GetOrAdd(filters.DeepCopy(), _ => CreateFromFilters(filters));
+                // the key is hashed before CreateFromFilters can validate. A new entry's key is a
+                // copy, so a filter changed later does not change the entry made for it.
+                return s_expressions.TryGetValue(filters, out var expression)
+                    ? expression
+                    : s_expressions.GetOrAdd(filters.DeepCopy(), _ => CreateFromFilters(filters));
             }
 
             return CreateFromFilters(filters);
